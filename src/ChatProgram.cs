@@ -201,8 +201,9 @@ public class ChatProgram : MonoBehaviour
 
     private void ShowChat(string contactName)
     {
-        // Returns early so the open conversation is not rebuilt.
-        if (contactName.Equals(currentContact))
+        // Returns early so the open conversation is not rebuilt, unless a chosen answer cleared the
+        // options and the conversation goes on.
+        if (contactName.Equals(currentContact) && answerOptions.Count > 0)
         {
             // The chat is already open
             return;

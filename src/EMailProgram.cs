@@ -111,7 +111,7 @@ public class EMailProgram : MonoBehaviour {
         Debug.Log("Receiving Mail " + mail.ContentFile);
 
         /* shifts email receveing time to current story time */
-        mail.Date = storyManager.CurrentDateTime.Date.ToShortDateString() + ", " + mail.Date.Split(',')[1];
+        mail.Date = storyManager.CurrentDateTime.Date.ToString("d", System.Globalization.CultureInfo.CreateSpecificCulture("de-DE")) + ", " + mail.Date.Split(',')[1];
         Inbox.Add(mail);
         FindObjectOfType<AudioManager>().PlaySound("EMailNotification");
         UnreadMessagesController.SetUnreadMessagesIndicator(GetNumUnreadMessages());

@@ -91,4 +91,7 @@ public class GlobalSettings
     public const float RATING_USER_LEAVE_THRESHOLD = 2.9f;
 
     public static string solutionNotAffordableColor = "#E21E79";
+
+    // Base address of the password range service; a run can point it at a stand-in on this machine.
+    public static string passwordRangeServiceUrl = "https://api.pwnedpasswords.com/range/";
 }

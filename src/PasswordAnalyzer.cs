@@ -28,7 +28,7 @@ public class PasswordAnalyzer : MonoBehaviour
         {
             // Blocks until the reply arrives. Network errors surface as exceptions rather than an
             // empty string.
-            response = client.DownloadString("https://api.pwnedpasswords.com/range/" + hashString.Substring(0, 5));
+            response = client.DownloadString(GlobalSettings.passwordRangeServiceUrl + hashString.Substring(0, 5));
             Debug.Log("HIBP: " + response);
         }
 

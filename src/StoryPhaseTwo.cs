@@ -234,7 +234,7 @@ public class StoryPhaseTwo : MonoBehaviour
                         serverRamFullTimeCounter = 0;
                         Debug.Log($"Servers become noticably slow due to too high RAM load for over {0.4f} seconds");
 
-                        ApplyEffect(new StatEffect(StatEffectType.USER_RATE, "servers slow", 10, 0, new[] { "2" }));
+                        ApplyEffect(new StatEffect(StatEffectType.RATING_SET, "servers slow", 10, 0, new[] { "2" }));
                     }
                 }
             }

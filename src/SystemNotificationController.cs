@@ -29,6 +29,8 @@ public class SystemNotificationController : MonoBehaviour
         
     }
 
+    public static void QueueMessage(string title) => QueueMessage(title, "", () => { });
+
     public static void QueueMessage(string title, string content, Action onclick) {
         SystemNotification notification = new SystemNotification();
         notification.title = title;

@@ -1,0 +1,5 @@
+public enum StoryEventType
+{
+    REVEAL_SOLUTION,
+    COMPLETE_DECISION
+}
