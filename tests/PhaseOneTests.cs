@@ -115,4 +115,136 @@ public class PhaseOneTests
         Assert.Equal("Angebot von Green Hills", Text("Canvas/Programs/E-Mail/List/EMailListEntry/Header"));
         Assert.Single(Children("Canvas/Programs/E-Mail/List"));
     }
+
+    [Fact]
+    public void ChatAnswersFollowFiltersHideAskedNumbersAndRevealASolution()
+    {
+        Load();
+        Decide_FirstProvider();
+        Assert.Equal(new[] { "Contact" }, Children("Canvas/Programs/Chat/Contacts"));
+        Assert.Equal("Jonas Weller", Text("Canvas/Programs/Chat/Contacts/Contact/Text"));
+        Do("click Canvas/Taskbar/ProgramIcons/Chat_Button");
+        Assert.True(Shown("Canvas/Programs/Chat/Contacts/Contact/UnreadIndicator"));
+        Do("click Canvas/Programs/Chat/Contacts/Contact");
+        Assert.False(Shown("Canvas/Taskbar/ProgramIcons/Chat_Button/Indicator"));
+        Assert.Equal("Was ist Cloud Hosting?", Text("Canvas/Programs/Chat/Answer/Text"));
+        Do("click Canvas/Programs/Chat/Previous");
+        Assert.Equal("Danke, ich weiß Bescheid.", Text("Canvas/Programs/Chat/Answer/Text"));
+        Do("click Canvas/Programs/Chat/Next");
+        Do("click Canvas/Programs/Chat/Answer");
+
+        // The cloud answer shows the reply that reveals Cloud Hosting; the same question is not offered again.
+        Assert.Equal("Beim Cloud Hosting mietest du Rechenleistung nach Bedarf und kannst jederzeit wachsen.", Text("Canvas/Programs/Chat/Scroll/Messages/Message#3/Text"));
+        Assert.True(Global<StoryManager>().GetSolutionByID("S_Model_Cloud").solutionRevealed);
+        Assert.Single(Children("Canvas/Programs/Chat/AnswerIndicators").Where(a => Shown("Canvas/Programs/Chat/AnswerIndicators/" + a)).Distinct());
+        Assert.Equal("Danke, ich weiß Bescheid.", Text("Canvas/Programs/Chat/Answer/Text"));
+        Do("click Canvas/Programs/Chat/Answer");
+        Assert.Equal("Gern geschehen!", Text("Canvas/Programs/Chat/Scroll/Messages/Message#5/Text"));
+        Assert.False(Shown("Canvas/Programs/Chat/Answer"));
+    }
+
+    [Fact]
+    public void ChatBehindAPrerequisiteAppearsOnlyAfterThatSolution()
+    {
+        Load();
+        Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
+        Do("click Canvas/Programs/E-Mail/List/EMailListEntry#2");
+        Do("click Canvas/Taskbar/RightSide/TaskButton");
+        Decide("S_Provider_GreenHills");
+        Assert.Equal("Tobias Lindner", Text("Canvas/Programs/Chat/Contacts/Contact#2/Text"));
+        Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
+        Assert.Contains("Ihr Vertrag mit Green Hills", Find("Canvas/Programs/E-Mail/List").GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Select(t => t.text));
+    }
+
+    [Fact]
+    public void BrowserPagesRevealSolutionsOnlyForKnownIdsAndAnswerRatingWithP1()
+    {
+        Load();
+        Do("click Canvas/Taskbar/ProgramIcons/Browser_Button");
+        Do("click Canvas/Programs/Browser/Favourites/Meso_Button");
+        Assert.EndsWith("/Websites/Meso.html", Find("Canvas/Programs/Browser/Page").GetComponent<WebBrowser2D>().url);
+
+        Do("query Canvas/Programs/Browser/Page {\"queryTypeString\":\"reveal_solution\",\"queryParam\":\"S_Provider_FCorp\"}");
+        Do("query Canvas/Programs/Browser/Page {\"queryTypeString\":\"REVEAL_SOLUTION\",\"queryParam\":\"S_Nope\"}");
+        Assert.Contains("Bad JS query! Solution ID S_Nope not found.", Log.ToString());
+        Do("click Canvas/Taskbar/RightSide/TaskButton");
+        Assert.Equal(new[] { "S_Provider_Meso_Button", "S_Provider_FCorp_Button" }, Children("Canvas/DashboardP1/Extension/Solutions"));
+
+        Assert.Equal("P1", Find("Canvas/Programs/Browser/Page").GetComponent<WebBrowser2D>().Query("{\"queryTypeString\":\"GET_RATING\"}"));
+    }
+
+    static void Decide_FirstProvider()
+    {
+        Do("click Canvas/Taskbar/RightSide/TaskButton");
+        Decide("S_Provider_Meso");
+    }
+
+    [Fact]
+    public void DecisionCostsMoneyAndTimeKeepsTheTraitAndMovesToTheNextDay()
+    {
+        Load();
+        Decide_FirstProvider();
+        StoryManager story = Global<StoryManager>();
+        Assert.Equal((10, 15), (story.AvailableMoney, story.AvailableTime));
+        Assert.Equal("Budget: 10€", Text("Canvas/DashboardP1/Money"));
+        Assert.Equal(new[] { "Guenstig" }, story.AquiredTraits);
+        Assert.Equal(new System.DateTime(2025, 8, 19).ToShortDateString(), Text("Canvas/Taskbar/Date"));
+        Assert.Equal("Hosting-Modell festlegen", Text("Canvas/DashboardP1/Title"));
+        Assert.True(Shown("Canvas/DashboardP1/Extension/Solutions/S_Model_Service_Button"));
+        Assert.Contains("MBI_Button", Children("Canvas/Programs/Browser/Favourites"));
+        Assert.Contains("Welches Hosting-Modell?", Find("Canvas/Programs/E-Mail/List").GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Select(t => t.text));
+
+        Decide("S_Model_Service");
+        Assert.Equal("P_Hosting_Provider_Service_Model", story.CurrentProblem.id);
+        Assert.Equal("Klassisch betreut", Text("Canvas/AchievementPopup/Title"));
+        // The cost of an unaffordable solution is shown in red.
+        Assert.Contains("<color=#E21E79>Kosten: 20€</color>", Find("Canvas/DashboardP1/Extension/Solutions/S_Server_Dedicated_Button").GetComponent<TooltipUser>().TooltipText);
+    }
+
+    [Fact]
+    public void SuccessorWithUnmetPrerequisiteFallsThroughToTheNextEntry()
+    {
+        Load();
+        Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
+        Do("click Canvas/Programs/E-Mail/List/EMailListEntry#2");
+        Do("click Canvas/Taskbar/RightSide/TaskButton");
+        Decide("S_Provider_GreenHills");
+        Decide("S_Model_Service");
+        Assert.Equal("P_Cloud_Hosting_Model", Global<StoryManager>().CurrentProblem.id);
+        Assert.Equal("Ab in die Wolke", Text("Canvas/AchievementPopup/Title"));
+    }
+
+    [Fact]
+    public void EndOfPhaseOneWritesTheLogsShowsTheSummaryAndStartsPhaseTwo()
+    {
+        Load();
+        Decide_FirstProvider();
+        Decide("S_Model_Service");
+        Decide("S_Server_Shared");
+
+        Assert.Equal(new[] { "S_Provider_Meso", "S_Model_Service", "S_Server_Shared" }, File.ReadAllLines(Path.Combine(Application.persistentDataPath, "SolutionsLog.txt")));
+        Assert.Equal(new[] { "Guenstig" }, File.ReadAllLines(Path.Combine(Application.persistentDataPath, "TraitsLog.txt")));
+        Assert.Equal("Planungsphase abgeschlossen", Text("EndScreen/Canvas/PopupFrame/Title"));
+        Do("click EndScreen/Canvas/PopupFrame/ButtonGroup/summary_button");
+        Assert.Equal("Hosting-Provider auswählen: Meso\nHosting-Modell festlegen: Managed Hosting\nServertyp wählen: Shared Server", Text("Summary/List"));
+
+        Do("click EndScreen/Canvas/PopupFrame/ButtonGroup/phase2_button");
+        Assert.Null(Find("EndScreen"));
+        Assert.True(Global<StoryPhaseTwo>().enabled);
+        Assert.NotNull(Find("Canvas/DashboardP2"));
+    }
+
+    [Fact]
+    public void TooltipShowsAfterTheDelayWhileThePointerRestsAndHidesWhenItLeaves()
+    {
+        Load();
+        Do("hover Canvas/Taskbar/RightSide/TaskButton");
+        Wait(0.5f);
+        Assert.False(Shown("Tooltip/TooltipCanvas/TooltipContainer"));
+        Wait(0.5f);
+        Assert.True(Shown("Tooltip/TooltipCanvas/TooltipContainer"));
+        Assert.Equal("Aufgaben", Text("Tooltip/TooltipCanvas/TooltipContainer/Text"));
+        Do("leave Canvas/Taskbar/RightSide/TaskButton");
+        Assert.False(Shown("Tooltip/TooltipCanvas/TooltipContainer"));
+    }
 }
