@@ -1,0 +1,116 @@
+using System.IO;
+using System.Linq;
+using SimpleWebBrowser;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Desktop;
+
+public class PhaseTwoTests
+{
+    /// <summary>Starts phase two directly from the start screen with the given cards in place of the game's.</summary>
+    static StoryPhaseTwo StartPhaseTwo(string incidents = """{"incidents":[],"events":[]}""")
+    {
+        Load(clickStart: false);
+        Global<StoryPhaseTwo>().incidentTextAsset = new TextAsset(incidents);
+        Do("click Canvas/StartScreen/Phase2Button");
+        return Global<StoryPhaseTwo>();
+    }
+
+    static string Event(string id, string effects, string prereq = """{"typeString":"EVENT_CARD"}""", string more = "") =>
+        $$"""{"id":"{{id}}","title":"{{id}}","prereqs":[{{prereq}}],"effects":[{{effects}}]{{more}}}""";
+
+    const string Money100 = """{"typeString":"MONEY","parameters":["+","100"]}""";
+    const string IncidentPath = "IncidentDialog/Canvas/PopupFrame/";
+
+    static string[] Inbox() => Find("Canvas/Programs/E-Mail/List").transform.Cast<Transform>().Select(t => t.Find("Header").GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
+
+    [Fact]
+    public void DirectStartRestoresTheLogsAndSwapsInThePhaseTwoDesktop()
+    {
+        Load(clickStart: false);
+        File.WriteAllLines(Path.Combine(Application.persistentDataPath, "SolutionsLog.txt"), new[] { "S_Provider_Meso" });
+        Do("click Canvas/StartScreen/Phase2Button");
+
+        Assert.Contains("S_Provider_Meso", Global<StoryManager>().EventHistory);
+        Assert.Contains("TraitsLog.txt not found.", Log.ToString());
+        Assert.Null(Find("Canvas/DashboardP1"));
+        Assert.True(Shown("Canvas/DashboardP2"));
+        Do("click Canvas/Taskbar/RightSide/TaskButton");
+        Assert.True(Shown("Canvas/DashboardP2/Extension"));
+        Assert.True(Shown("Canvas/Taskbar/ProgramIcons/Monitoring_Button"));
+        Assert.DoesNotContain("Meso_Button", Children("Canvas/Programs/Browser/Favourites"));
+        Assert.Equal("Betrieb aufgenommen", Text("Canvas/AchievementPopup/Title"));
+        Assert.True(Interactable("Canvas/Menu/LessonsButton"));
+        Do("click Canvas/Programs/Desktop/Anleitung Phase2");
+        Assert.EndsWith("/Websites/Anleitung_Phase2.html", Find("Canvas/Programs/Browser/Page").GetComponent<WebBrowser2D>().url);
+    }
+
+    [Fact]
+    public void CyclesPayIncomeAndMoveTheDateWhilePauseStopsTime()
+    {
+        StoryPhaseTwo phase = StartPhaseTwo();
+        Wait(10.1f);
+        Assert.Equal(1, phase.CycleCount);
+        Assert.True(phase.Users > 0 && phase.Money > 0);
+        Assert.Equal("Guthaben: " + phase.Money + "€", Text("Canvas/DashboardP2/Money"));
+        Assert.Equal("19.08.2025", Text("Canvas/DashboardP2/Date"));
+
+        Do("click Canvas/DashboardP2/PauseButton");
+        Assert.True(phase.TimePaused);
+        Assert.Equal(new Color(6 / 255f, 31 / 255f, 99 / 255f), Find("Canvas/DashboardP2/PauseButton/Image").GetComponent<Image>().color);
+        int users = phase.Users;
+        Wait(12);
+        Assert.Equal((users, 1), (phase.Users, phase.CycleCount));
+        Do("click Canvas/DashboardP2/PauseButton");
+        Do("click Canvas/DashboardP2/FastForwardButton");
+        Assert.True(phase.TimeFastForwarding);
+        Wait(4.1f);
+        Assert.Equal(2, phase.CycleCount);
+    }
+
+    [Fact]
+    public void RatingTesterOverridesTheRatingAndUsersLeaveBelowTheThreshold()
+    {
+        StoryPhaseTwo phase = StartPhaseTwo();
+        Wait(5);
+        Do("set Canvas/DashboardP2/RatingTester/Toggle true");
+        Do("set Canvas/DashboardP2/RatingTester 0.25");
+        Assert.Equal(2.5f, phase.Rating);
+        int users = phase.Users;
+        Wait(10.2f);
+        Assert.InRange(phase.Users, users - 2, users - 1);
+        Assert.StartsWith("Rating is 2.5: -1 User every 10s", Text("Canvas/DashboardP2/RatingTester/ratings_short"));
+    }
+
+    [Fact]
+    public void FullServersSendTheirWarningsAndSlowDownOnce()
+    {
+        StoryPhaseTwo phase = StartPhaseTwo("{\"incidents\":[],\"events\":[" + Event("EV_Ansturm", """{"typeString":"USER_RATE","parameters":["*","10"]}""") + "]}");
+        Wait(22);
+        Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
+        Assert.Contains("Warnung: Arbeitsspeicher", Inbox());
+        Assert.Contains("Warnung: Systemlast liegt über 80%", Global<ProgramSupervisor>().MonitoringProgram.logs.Single().ToString());
+        Assert.DoesNotContain("Unsupported operator", Log.ToString());
+        Assert.Contains("newUserRating: 2", Log.ToString());
+        Assert.Single(phase.activeTimers, t => t.name == "servers slow");
+        Wait(10);
+        Assert.Contains("servers slow REVERT", Log.ToString());
+        Assert.Contains("newUserRating: 3", Log.ToString());
+    }
+
+    [Fact]
+    public void StorageWarningIsSentOncePerCrossingOfEightyPercent()
+    {
+        StoryPhaseTwo phase = StartPhaseTwo();
+        Do("click Canvas/DashboardP2/PauseButton");
+        EMailProgram mail = Global<ProgramSupervisor>().EMail;
+        int unread = mail.GetNumUnreadMessages();
+        phase.server.StorageUsed = 800;
+        phase.server.StorageUsed = 900;
+        Assert.Equal(unread + 1, mail.GetNumUnreadMessages());
+        phase.server.StorageUsed = 700;
+        phase.server.StorageUsed = 850;
+        Assert.Equal(unread + 2, mail.GetNumUnreadMessages());
+    }
+}
