@@ -113,4 +113,106 @@ public class PhaseTwoTests
         phase.server.StorageUsed = 850;
         Assert.Equal(unread + 2, mail.GetNumUnreadMessages());
     }
+
+    [Fact]
+    public void EventCardSendsItsMailAndAppliesDelayedAndTimedEffectsWithTheirRevert()
+    {
+        StoryPhaseTwo phase = StartPhaseTwo("{\"incidents\":[],\"events\":[" + Event("EV_Presse", Money100 + ","
+            + """{"typeString":"MONEY_RATE","title":"Presse","parameters":["*","2"],"duration":5},{"typeString":"USER","parameters":["+","50"],"timeUntilActive":2}""",
+            more: ",\"emailId\":\"Presseartikel.html\"") + "]}");
+        Do("click Canvas/Taskbar/RightSide/TaskButton");
+        Wait(11);
+        Assert.True(phase.Money >= 100);
+        Do("click Canvas/DashboardP2/PauseButton");
+        Assert.Equal(2 * 2 * phase.Users, phase.IncomePerCycle);
+        Do("click Canvas/DashboardP2/PauseButton");
+        Assert.Equal("iconIncomeUp", Find("Canvas/DashboardP2/Extension/Timers/Presse/Icon").GetComponent<Image>().sprite.name);
+        Assert.StartsWith("Presse - ", Text("Canvas/DashboardP2/Extension/Timers/Presse/Text"));
+        int users = phase.Users;
+        Wait(2.1f);
+        Assert.True(phase.Users >= users + 50);
+        Wait(3);
+        Assert.Null(Find("Canvas/DashboardP2/Extension/Timers/Presse"));
+        Do("click Canvas/DashboardP2/PauseButton");
+        Assert.Equal(2 * phase.Users, phase.IncomePerCycle);
+        Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
+        Assert.Contains("Presseartikel über PictureIT", Inbox());
+    }
+
+    const string Responses = """
+        "responses":[
+          {"id":"R_Free","title":"Gratis","costMoney":0,"consequences":[{"typeString":"MONEY","parameters":["+","5"]}]},
+          {"id":"R_Later","title":"Später","costMoney":0,"costTime":3,"consequences":[{"typeString":"MONEY","parameters":["+","50"]}]},
+          {"id":"R_Dear","title":"Teuer","costMoney":9999}]
+        """;
+
+    static string Incident(string prereq = """{"typeString":"EVENT_CARD"}""", string more = "") =>
+        $$"""{"incidents":[{"id":"INC","title":"Vorfall","description":"Etwas ist passiert.","reactionTime":6,"noNewUsersWhilePending":true,"prereqs":[{{prereq}}],{{Responses}}}]{{more}}}""";
+
+    [Fact]
+    public void IncidentPopupPausesOffersAffordableResponsesAndRunsCostTimeAsACounter()
+    {
+        StoryPhaseTwo phase = StartPhaseTwo(Incident(more: ",\"events\":[]"));
+        Wait(11);
+        Assert.Equal("Vorfall", Text(IncidentPath + "Title"));
+        Assert.Contains("können sich keine neuen Nutzer", Text(IncidentPath + "Text"));
+        Assert.True(phase.TimePaused);
+        Assert.False(Interactable(IncidentPath + "ButtonGroup/Teuer_Button"));
+        Assert.Contains("(9999€)", Text(IncidentPath + "ButtonGroup/Teuer_Button/Text"));
+
+        int money = phase.Money;
+        Do("click " + IncidentPath + "ButtonGroup/Später_Button");
+        Assert.Null(Find("IncidentDialog"));
+        Assert.False(phase.TimePaused);
+        Assert.Equal(new[] { "Später" }, phase.activeTimers.Select(t => t.name));
+        Wait(3.1f);
+        Assert.True(phase.Money >= money + 50);
+        Wait(3.1f);
+        Assert.Contains("R_Later", Global<StoryManager>().EventHistory);
+    }
+
+    [Fact]
+    public void MinimizedIncidentBlocksNewUsersReopensFromTheDashboardAndTimesOutToTheFirstResponse()
+    {
+        StoryPhaseTwo phase = StartPhaseTwo(Incident(more: ",\"events\":[]"));
+        Wait(11);
+        Do("click " + IncidentPath + "MinimizeButton");
+        Assert.Null(Find("IncidentDialog"));
+        Assert.True(Shown("Canvas/DashboardP2/Extension/Timers/Vorfall"));
+        int users = phase.Users, twoStarRatings = phase.Ratings[1];
+        Wait(3);
+        Assert.Equal(users, phase.Users);
+        Assert.True(phase.Ratings[1] > twoStarRatings);
+
+        Do("click Canvas/DashboardP2/Extension/Timers/Vorfall");
+        Assert.Equal("Vorfall", Text(IncidentPath + "Title"));
+        Do("click " + IncidentPath + "MinimizeButton");
+        int money = phase.Money;
+        Wait(3.1f);
+        Assert.Equal(money + 5, phase.Money);
+        Assert.Null(Find("Canvas/DashboardP2/Extension/Timers/Vorfall"));
+        Assert.Contains("Reaktionszeit für \"Vorfall\" abgelaufen.", SystemNotificationController.messageQueue.Last().title);
+        int blocked = Log.ToString().Split("no users can join right now").Length;
+        Wait(3);
+        Assert.Equal(blocked, Log.ToString().Split("no users can join right now").Length);
+        for (int i = 0; i < 100 && !(Shown("Canvas/MessagePreview") && Text("Canvas/MessagePreview/Header").StartsWith("Reaktionszeit")); i++) Wait(0.5f);
+        Assert.StartsWith("Reaktionszeit", Text("Canvas/MessagePreview/Header"));
+        Do("click Canvas/MessagePreview");
+        Assert.DoesNotContain("Ausnahme", Log.ToString());
+    }
+
+    [Fact]
+    public void TriggeredCardsFireOnceAtOnceOrAfterTheirDelay()
+    {
+        string trigger(string seconds) => "{\"typeString\":\"TRIGGER\",\"trigger_id\":\"EV_A\",\"seconds\":" + seconds + "}";
+        StoryPhaseTwo phase = StartPhaseTwo(Incident(trigger("3"), ",\"events\":[" + Event("EV_A", Money100) + "," + Event("EV_B", Money100, trigger("0")) + "]"));
+        Wait(11);
+        Assert.Equal(new[] { "EV_A", "EV_B" }, Global<StoryManager>().EventHistory);
+        Assert.Null(Find("IncidentDialog"));
+        Wait(3.1f);
+        Assert.Equal("Vorfall", Text(IncidentPath + "Title"));
+        Do("click " + IncidentPath + "ButtonGroup/Gratis_Button");
+        Wait(11);
+        Assert.Null(Find("IncidentDialog"));
+    }
 }
