@@ -90,7 +90,7 @@ public class PhaseTwoTests
         Wait(22);
         Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
         Assert.Contains("Warnung: Arbeitsspeicher", Inbox());
-        Assert.Contains("Warnung: Systemlast liegt über 80%", Global<ProgramSupervisor>().MonitoringProgram.logs.Single().ToString());
+        Assert.Contains(Global<ProgramSupervisor>().MonitoringProgram.logs, log => log.ToString().EndsWith("Warnung: Systemlast liegt über 80%. Leistungsupgrade empfohlen."));
         Assert.DoesNotContain("Unsupported operator", Log.ToString());
         Assert.Contains("newUserRating: 2", Log.ToString());
         Assert.Single(phase.activeTimers, t => t.name == "servers slow");
@@ -214,5 +214,100 @@ public class PhaseTwoTests
         Do("click " + IncidentPath + "ButtonGroup/Gratis_Button");
         Wait(11);
         Assert.Null(Find("IncidentDialog"));
+    }
+
+    [Fact]
+    public void DefeatShowsGameOverAndTheLessonsLearnedRevealOnlyWhatHappened()
+    {
+        string defeat(string id, string text) => "{\"typeString\":\"DEFEAT\",\"id\":\"" + id + "\",\"parameters\":[\"" + text + "\"]}";
+        StartPhaseTwo("{\"incidents\":[],\"events\":[" + Event("EV_Aus", defeat("DEF_A", "Pleite.")) + ","
+            + Event("EV_Nie", defeat("DEF_B", "Gehackt."), "{\"typeString\":\"TRIGGER\",\"trigger_id\":\"NIE\"}") + "]}");
+        Wait(11);
+        Assert.Equal("Game Over", Text("Canvas/EndScreen/Canvas/PopupFrame/Title"));
+        Assert.Equal("Pleite.", Text("Canvas/EndScreen/Canvas/PopupFrame/Text"));
+        Assert.False(Interactable("Canvas/EndScreen/Canvas/PopupFrame/ButtonGroup/phase2_button"));
+        Assert.True(Global<StoryPhaseTwo>().TimePaused);
+
+        Do("click Canvas/EndScreen/Canvas/PopupFrame/ButtonGroup/summary_button");
+        Assert.True(Shown("Canvas/LessonsLearned"));
+        Assert.Equal("Pleite.\n??? (noch nicht erlebt)", Text("Canvas/LessonsLearned/List"));
+        Do("click Canvas/LessonsLearned/CloseButton");
+        Do("click Canvas/EndScreen/Canvas/PopupFrame/ButtonGroup/Button");
+        Assert.True(Shown("Canvas/Menu"));
+    }
+
+    [Fact]
+    public void VictoryShowsTheEndScreenText()
+    {
+        StartPhaseTwo("{\"incidents\":[],\"events\":[" + Event("EV_Sieg", "{\"typeString\":\"VICTORY\"}") + "]}");
+        Wait(11);
+        Assert.Equal("Gewonnen!", Text("Canvas/EndScreen/Canvas/PopupFrame/Title"));
+        Assert.StartsWith("PictureIT hat die ersten Krisen gemeistert", Text("Canvas/EndScreen/Canvas/PopupFrame/Text"));
+    }
+
+    const string MonitoringPage = "Canvas/Programs/Monitoring/Page";
+
+    static MonitoringJSQueryData Status() =>
+        JsonUtility.FromJson<MonitoringJSQueryData>(Find(MonitoringPage).GetComponent<WebBrowser2D>().Query("{\"queryTypeString\":\"MONITORING_GET_SERVER_STATUS\"}"));
+
+    [Fact]
+    public void MonitoringShowsItsPagesAndAnswersStatusOnlyInPhaseTwo()
+    {
+        Load();
+        Assert.Null(Find(MonitoringPage).GetComponent<WebBrowser2D>().Query("{\"queryTypeString\":\"MONITORING_GET_SERVER_STATUS\"}"));
+        StoryPhaseTwo phase = StartPhaseTwo();
+        Do("click Canvas/Taskbar/ProgramIcons/Monitoring_Button");
+        Assert.EndsWith("/Monitoring/monitoring.html", Find(MonitoringPage).GetComponent<WebBrowser2D>().url);
+        Assert.Equal(new[] { "Übersicht_Button", "Server_Button", "Logs_Button" }, Children("Canvas/Programs/Monitoring/Favourites"));
+        Wait(1);
+        MonitoringJSQueryData status = Status();
+        Assert.Equal(("overview", phase.Users, 8, 1000, false), (status.displayPage, status.Users, status.RamCapacity, status.StorageCapacity, status.paused));
+        Assert.Equal(90, status.upgradeOptions.storage2Cost);
+
+        Do("click Canvas/Programs/Monitoring/Favourites/Logs_Button");
+        Assert.True(Shown("Canvas/Programs/Monitoring/Logs"));
+        Assert.True(Find(MonitoringPage).transform.position.y < 0);
+        new MonitoringLogMessage("19.08.2025", "10:00", "später");
+        new MonitoringLogMessage("18.08.2025", "09:00", "früher");
+        Wait(0.1f);
+        Assert.Equal("19.08.2025 10:00  später\n18.08.2025 09:00  früher\n", Text("Canvas/Programs/Monitoring/Logs/Text"));
+
+        Do("click Canvas/DashboardP2/PauseButton");
+        status = Status();
+        Assert.Equal(("logs", true, 0, 0), (status.displayPage, status.paused, status.Users, status.RamCapacity));
+        Do("query " + MonitoringPage + " {\"queryTypeString\":\"LOG_MESSAGE\",\"queryParam\":\"Hallo von der Seite\"}");
+        Assert.Contains("[Browser] Hallo von der Seite", Log.ToString());
+    }
+
+    [Fact]
+    public void UpgradesArePaidAtOnceAppliedWhenTheirTimerEndsAndRefusedWithoutMoney()
+    {
+        StoryPhaseTwo phase = StartPhaseTwo("{\"incidents\":[],\"events\":[" + Event("EV_Geld", Money100) + "]}");
+        Do("query " + MonitoringPage + " {\"queryTypeString\":\"MONITORING_START_UPGRADE\",\"queryParam\":\"storage1\"}");
+        Assert.Contains("can't afford storage upgrade", Log.ToString());
+        Wait(11);
+        Do("click Canvas/DashboardP2/PauseButton");
+        int money = phase.Money;
+        Do("query " + MonitoringPage + " {\"queryTypeString\":\"MONITORING_START_UPGRADE\",\"queryParam\":\"storage1\"}");
+        Do("query " + MonitoringPage + " {\"queryTypeString\":\"MONITORING_START_UPGRADE\",\"queryParam\":\"performance1\"}");
+        phase.BuyCpuUpgrade(0.1f, 0);
+        Assert.Equal(money - 50, phase.Money);
+        Assert.Equal((1000, 8), (phase.server.StorageCapacity, phase.server.RamCapacity));
+        Do("click Canvas/DashboardP2/PauseButton");
+        Wait(3.1f);
+        Assert.Equal((1100, 8), (phase.server.StorageCapacity, phase.server.RamCapacity));
+        Wait(7);
+        Assert.Equal(24, phase.server.RamCapacity);
+        Assert.Equal(0.3f, (float)typeof(StoryPhaseTwo).GetField("cpuLoadPerUser", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(phase), 3);
+    }
+
+    [Fact]
+    public void BrowserAnswersTheRatingsInPhaseTwo()
+    {
+        StoryPhaseTwo phase = StartPhaseTwo();
+        Wait(1);
+        Ratings ratings = JsonUtility.FromJson<Ratings>(Find("Canvas/Programs/Browser/Page").GetComponent<WebBrowser2D>().Query("{\"queryTypeString\":\"GET_RATING\"}"));
+        Assert.Equal(phase.Rating, ratings.avg);
+        Assert.Equal(phase.Ratings, ratings.ratings);
     }
 }
