@@ -9,12 +9,13 @@ public class LessonsLearnedController : MonoBehaviour
 {
     public TextMeshProUGUI List;
 
-    private Dictionary<string, string> defeatPossibilities = new Dictionary<string, string>();
+    // A list, since a DEFEAT without an id is registered before the card asserts reject it.
+    private List<KeyValuePair<string, string>> defeatPossibilities = new List<KeyValuePair<string, string>>();
     private HashSet<string> revealedDefeats = new HashSet<string>();
 
     public void RegisterDefeatPossibility(string id, string text)
     {
-        defeatPossibilities[id] = text;
+        defeatPossibilities.Add(new KeyValuePair<string, string>(id, text));
     }
 
     public void RevealDefeat(string id)

@@ -310,4 +310,54 @@ public class PhaseTwoTests
         Assert.Equal(phase.Rating, ratings.avg);
         Assert.Equal(phase.Ratings, ratings.ratings);
     }
+
+    [Fact]
+    public void LoadingSkipsBrokenCardsAndDrawsOnlyThoseWhosePrerequisitesHold()
+    {
+        StartPhaseTwo("""
+            {"incidents":[
+              {"id":"I_NoAnswer","title":"Ohne Antwort","prereqs":[{"typeString":"EVENT_CARD"}],"responses":[]},
+              {"id":"I_Ok","title":"Gut","prereqs":[{"typeString":"EVENT_CARD"}],"responses":[{"title":"Ok"}]}],
+             "events":[
+              {"id":"E_BadPrereq","title":"Falsche Bedingung","prereqs":[{"typeString":"SOMETIMES"}]},
+              {"id":"E_NoId","title":"Ohne Id","prereqs":[{"typeString":"EVENT_CARD"}],"effects":[{"typeString":"DEFEAT","parameters":["x"]}]},
+              {"id":"E_Trait","title":"Nur mit Eigenschaft","prereqs":[{"typeString":"EVENT_CARD","trigger_id":"Guenstig"}]},
+              {"id":"E_Never","title":"Nie","prereqs":[{"typeString":"EVENT_CARD","probability":1}]},
+              {"id":"E_TriggerOnly","title":"Nur ausgelöst","prereqs":[{"typeString":"TRIGGER","trigger_id":"X"}]}]}
+            """);
+        string log = Log.ToString();
+        Assert.Contains("Invalid Prereq type SOMETIMES", log);
+        Assert.Contains("Incident Ohne Antwort has no responses", log);
+        Assert.Contains("DEFEAT Effect  needs an id", log);
+        Assert.Contains("EventCardStack: [Gut] " + System.Environment.NewLine, log);
+    }
+
+    [Fact]
+    public void EffectsRejectUnsupportedOperatorsAndUsersCannotGoBelowZero()
+    {
+        StoryPhaseTwo phase = StartPhaseTwo("{\"incidents\":[],\"events\":[" + Event("EV_Mix", """
+            {"typeString":"USER","parameters":["+","-1000"]},{"typeString":"RATING_MOD","parameters":["*","2"]},
+            {"typeString":"USER_RATE","parameters":["+","1"]},{"typeString":"MONEY","parameters":["-","5"]},{"typeString":"MONEY","parameters":["+","100"]}
+            """) + "]}");
+        Wait(11);
+        string log = Log.ToString();
+        Assert.Contains("Only '+' is supported for param1 of RATING_MOD", log);
+        Assert.Contains("Operation '+' not supported for Effect type USER_RATE", log);
+        Assert.Contains("Unsupported operator -", log);
+        Assert.True(phase.Money < 100);
+        Assert.InRange(phase.Users, 0, 1);
+    }
+
+    [Fact]
+    public void UserWithoutStorageLeavesAOneStarRating()
+    {
+        StoryPhaseTwo phase = StartPhaseTwo();
+        Wait(1);
+        phase.server.StorageCapacity = phase.server.StorageUsed;
+        int users = phase.Users, oneStar = phase.Ratings[0];
+        Wait(5);
+        Assert.Equal(users, phase.Users);
+        Assert.True(phase.Ratings[0] > oneStar);
+        Assert.Contains("no space for new users left", Log.ToString());
+    }
 }
