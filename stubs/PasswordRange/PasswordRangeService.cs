@@ -1,6 +1,6 @@
 // Stand-in for the password range service, not the service itself: a small HTTP server on 127.0.0.1
 // that answers GET <base><first five hex digits of the SHA-1> with SUFFIX:COUNT lines, computed from
-// the passwords and counts listed in passwords.txt.
+// the passwords and counts listed in passwords.txt, plus a padding line with count 0.
 using System;
 using System.IO;
 using System.Linq;
@@ -37,7 +37,9 @@ public class PasswordRangeService : IDisposable
             try { context = await listener.GetContextAsync(); }
             catch (Exception) { return; }
             string prefix = context.Request.Url.AbsolutePath.Split('/').Last().ToUpperInvariant();
-            string body = prefix.Length != 5 ? "" : string.Join("\r\n", breached.Where(b => b.hash.StartsWith(prefix)).Select(b => b.hash[5..] + ":" + b.count));
+            // A padding line with count 0, as the range service adds, so that no answer is empty.
+            string padding = Convert.ToHexString(RandomNumberGenerator.GetBytes(18))[..35] + ":0";
+            string body = prefix.Length != 5 ? "" : string.Join("\r\n", breached.Where(b => b.hash.StartsWith(prefix)).Select(b => b.hash[5..] + ":" + b.count).Append(padding));
             context.Response.StatusCode = prefix.Length != 5 ? 400 : 200;
             byte[] bytes = Encoding.UTF8.GetBytes(body);
             context.Response.OutputStream.Write(bytes);
