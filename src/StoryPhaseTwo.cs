@@ -117,7 +117,7 @@ public class StoryPhaseTwo : MonoBehaviour
     public int CurrentlyActiveUsers => Mathf.RoundToInt(users * GetCurrentlyActiveUsersPercentage(CurrentCycleProgress));
 
     /// <summary>Seconds between two users joining or leaving</summary>
-    private float UserInterval => 10f / UsersPerCycle;
+    private float UserInterval => 10f / Mathf.Abs(UsersPerCycle);
 
 
     //internals

@@ -125,7 +125,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent => parentTransform;
-        public int childCount => children.Count;
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public Transform Find(string path)
@@ -188,7 +187,6 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public override bool Equals(object other) => other is Vector3 v && v == this;
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => $"({x}, {y}, {z})";
     }
 
     public struct Color
@@ -196,7 +194,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1, 1, 1);
-        public override string ToString() => $"RGBA({r:0.###}, {g:0.###}, {b:0.###}, {a:0.###})";
     }
 
     public static class ColorUtility
@@ -220,14 +217,14 @@ namespace UnityEngine
         public static int Min(int a, int b) => Math.Min(a, b);
         public static int Clamp(int value, int min, int max) => Math.Clamp(value, min, max);
         public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
+        public static int Abs(int value) => Math.Abs(value);
         public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
     }
 
     public static class Random
     {
-        static System.Random generator = new System.Random();
-        public static void InitState(int seed) => generator = new System.Random(seed);
+        static readonly System.Random generator = new System.Random();
         public static float value => (float)generator.NextDouble();
         public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
         public static float Range(float min, float max) => min + value * (max - min);
@@ -391,13 +388,7 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
 
         /// <summary>Inactive holder of the prefabs: they live outside the scene.</summary>
-        public static GameObject Assets { get; private set; } = NewAssets();
-
-        static GameObject NewAssets()
-        {
-            var assets = new GameObject("Assets");
-            return assets;
-        }
+        public static GameObject Assets { get; private set; } = new GameObject("Assets");
 
         public static IEnumerable<GameObject> Roots => objects.Where(o => o.transform.parent == null && o != Assets);
 
@@ -405,7 +396,7 @@ namespace UnityEngine
         {
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); toDestroy.Clear();
             Time.time = 0; frameCount = 0;
-            Assets = NewAssets();
+            Assets = new GameObject("Assets");
         }
 
         /// <summary>Builds a scene as Unity loads one: fields first, then Awake and OnEnable of everything active.</summary>

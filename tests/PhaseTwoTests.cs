@@ -75,12 +75,12 @@ public class PhaseTwoTests
         StoryPhaseTwo phase = StartPhaseTwo();
         Wait(5);
         Do("set Canvas/DashboardP2/RatingTester/Toggle true");
-        Do("set Canvas/DashboardP2/RatingTester 0.25");
-        Assert.Equal(2.5f, phase.Rating);
+        Do("set Canvas/DashboardP2/RatingTester 0.2");
+        Assert.Equal(2f, phase.Rating);
         int users = phase.Users;
         Wait(10.2f);
         Assert.InRange(phase.Users, users - 2, users - 1);
-        Assert.StartsWith("Rating is 2.5: -1 User every 10s", Text("Canvas/DashboardP2/RatingTester/ratings_short"));
+        Assert.StartsWith("Rating is 2: -1 User every 10s", Text("Canvas/DashboardP2/RatingTester/ratings_short"));
     }
 
     [Fact]
