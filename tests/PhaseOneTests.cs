@@ -62,6 +62,13 @@ public class PhaseOneTests
         Assert.Equal("Leseratte", Text("Canvas/AchievementPopup/Title"));
         Wait(5);
         Assert.False(Shown("Canvas/AchievementPopup"));
+
+        Do("click Canvas/Taskbar/RightSide/MenuButton");
+        Assert.False(Interactable("Canvas/Menu/LessonsButton"));
+        Do("click Canvas/Menu/AchievementsButton");
+        Assert.Equal(4, Children("Canvas/Menu/AchievementsPage/List").Length);
+        Assert.Equal("Die Anleitung geöffnet.", Text("Canvas/Menu/AchievementsPage/List/AchievementRow/Description"));
+        Assert.Equal("", Text("Canvas/Menu/AchievementsPage/List/AchievementRow#2/Description"));
     }
 
     [Fact]
