@@ -294,15 +294,15 @@ public static class DesktopScene
         GameObject startScreen = Node("StartScreen", canvas, false);
         Text("Title", startScreen.transform, "PictureIT");
         Text("Text", startScreen.transform, "Sie gründen einen kleinen Hosting-Anbieter. Treffen Sie die Entscheidungen im Aufgaben-Dashboard.");
-        ButtonNode("StartButton", startScreen.transform, "Spiel starten", () =>
+        UnityAction startGame = () =>
         {
             startScreen.SetActive(false);
             supervisor.SwitchToProgram(desktopWindow);
-        });
+        };
+        ButtonNode("StartButton", startScreen.transform, "Spiel starten", startGame);
         ButtonNode("Phase2Button", startScreen.transform, "Direkt zur Betriebsphase", () =>
         {
-            startScreen.SetActive(false);
-            supervisor.SwitchToProgram(desktopWindow);
+            startGame();
             storyManager.LaunchPhaseTwo();
         });
 
