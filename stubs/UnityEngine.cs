@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public static GameObject Instantiate(GameObject original) => Engine.Clone(original, null);
         public static GameObject Instantiate(GameObject original, Transform parent) => Engine.Clone(original, parent);
-        public static void Destroy(Object obj) => Engine.Destroy(obj as GameObject ?? ((Component)obj).gameObject);
+        public static void Destroy(GameObject obj) => Engine.Destroy(obj);
         public static void DontDestroyOnLoad(Object obj) { }
         public static T FindObjectOfType<T>() where T : Object =>
             Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<T>().FirstOrDefault();
