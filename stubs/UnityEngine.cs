@@ -250,19 +250,20 @@ namespace UnityEngine
 
     public static class Application
     {
-        /// <summary>Stand-in: folders next to the program unless the start points them elsewhere.</summary>
-        public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        /// <summary>Stand-in: folders next to the program; the tests point the persistent one elsewhere.</summary>
+        public static string streamingAssetsPath { get; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string persistentDataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "PersistentData");
-        public static string resourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
     }
 
     public static class Resources
     {
+        static readonly string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+
         /// <summary>TextAssets come from the Resources folder (path without extension); a Sprite is a blank placeholder.</summary>
         public static T Load<T>(string path) where T : Object
         {
             if (typeof(T) == typeof(Sprite)) return new Sprite { name = path } as T;
-            string dir = Path.GetDirectoryName(Path.Combine(Application.resourcesPath, path));
+            string dir = Path.GetDirectoryName(Path.Combine(root, path));
             string file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*").FirstOrDefault() : null;
             return file == null ? null : new TextAsset(File.ReadAllText(file)) { name = path } as T;
         }
@@ -385,7 +386,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<GameObject> toDestroy = new List<GameObject>();
         internal static bool loading;
-        public static int frameCount { get; private set; }
+        static int frameCount;
 
         /// <summary>Inactive holder of the prefabs: they live outside the scene.</summary>
         public static GameObject Assets { get; private set; } = new GameObject("Assets");
@@ -453,6 +454,10 @@ namespace UnityEngine
             foreach (MonoBehaviour behaviour in list.Where(b => b.enabled && !b.destroyed && b.gameObject.activeInHierarchy)) Call(behaviour, "OnEnable");
         }
 
+        /// <summary>Awake and OnEnable for the active part of a subtree that just became active.</summary>
+        static void AwakenSubtree(GameObject root) =>
+            Awaken(Subtree(root).Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList());
+
         internal static IEnumerable<GameObject> Subtree(GameObject root)
         {
             yield return root;
@@ -465,7 +470,7 @@ namespace UnityEngine
             if (loading || before == gameObject.activeInHierarchy) return;
             if (gameObject.activeInHierarchy)
             {
-                Awaken(Subtree(gameObject).Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList());
+                AwakenSubtree(gameObject);
                 return;
             }
             foreach (MonoBehaviour behaviour in Subtree(gameObject).SelectMany(o => o.components.OfType<MonoBehaviour>()))
@@ -530,7 +535,7 @@ namespace UnityEngine
             if (parent != null) copy.transform.SetParent(parent, false);
             loading = wasLoading;
             if (!loading && copy.activeInHierarchy)
-                Awaken(Subtree(copy).Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList());
+                AwakenSubtree(copy);
             return copy;
         }
 

@@ -127,7 +127,7 @@ public class PhaseOneTests
     public void ChatAnswersFollowFiltersHideAskedNumbersAndRevealASolution()
     {
         Load();
-        Decide_FirstProvider();
+        DecideFirstProvider();
         Assert.Equal(new[] { "Contact" }, Children("Canvas/Programs/Chat/Contacts"));
         Assert.Equal("Jonas Weller", Text("Canvas/Programs/Chat/Contacts/Contact/Text"));
         Do("click Canvas/Taskbar/ProgramIcons/Chat_Button");
@@ -180,7 +180,7 @@ public class PhaseOneTests
         Assert.Equal("P1", Find("Canvas/Programs/Browser/Page").GetComponent<WebBrowser2D>().Query("{\"queryTypeString\":\"GET_RATING\"}"));
     }
 
-    static void Decide_FirstProvider()
+    static void DecideFirstProvider()
     {
         Do("click Canvas/Taskbar/RightSide/TaskButton");
         Decide("S_Provider_Meso");
@@ -190,7 +190,7 @@ public class PhaseOneTests
     public void DecisionCostsMoneyAndTimeKeepsTheTraitAndMovesToTheNextDay()
     {
         Load();
-        Decide_FirstProvider();
+        DecideFirstProvider();
         StoryManager story = Global<StoryManager>();
         Assert.Equal((10, 15), (story.AvailableMoney, story.AvailableTime));
         Assert.Equal("Budget: 10€", Text("Canvas/DashboardP1/Money"));
@@ -225,7 +225,7 @@ public class PhaseOneTests
     public void EndOfPhaseOneWritesTheLogsShowsTheSummaryAndStartsPhaseTwo()
     {
         Load();
-        Decide_FirstProvider();
+        DecideFirstProvider();
         Decide("S_Model_Service");
         Decide("S_Server_Shared");
 
