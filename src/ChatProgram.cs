@@ -182,6 +182,7 @@ public class ChatProgram : MonoBehaviour
                 }
             }
         }
+        UnreadMessagesController.SetUnreadMessagesIndicator(numUnreadChats);
         ResetChat();
     }
 

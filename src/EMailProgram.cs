@@ -101,9 +101,8 @@ public class EMailProgram : MonoBehaviour {
 
     /* reveal mail in mail program's inbox */
     void ReceiveEmail(EmailMessage mail, bool allowDuplicate = false) {
-        // Inbox.Contains compares by reference, so a mail already moved to Spam is not in Inbox
-        // and would be received again.
-        if (!allowDuplicate && Inbox.Contains(mail)) {
+        // A mail already in Inbox or moved to Spam is not received again.
+        if (!allowDuplicate && (Inbox.Contains(mail) || Spam.Contains(mail))) {
             Debug.LogWarning("Trying to receive an email that is already present in Inbox.");
             return;
         }
@@ -285,6 +284,7 @@ public class EMailProgram : MonoBehaviour {
                 // Moving to Spam removes the mail from Inbox and Sent; marking it not spam always
                 // returns it to Inbox, even if it came from Sent.
                 if (!Spam.Contains(emailMessage)) {
+                    TooltipSpam.GetComponentInChildren<TextMeshProUGUI>().text = "In den Spam-Ordner verschoben";
                     Spam.Add(emailMessage);
                     Inbox.Remove(emailMessage);
                     Sent.Remove(emailMessage);

@@ -121,6 +121,18 @@ public class PhaseOneTests
         Do("click Canvas/Programs/E-Mail/Folders/ToggleRead");
         Assert.Equal("Angebot von Green Hills", Text("Canvas/Programs/E-Mail/List/EMailListEntry/Header"));
         Assert.Single(Children("Canvas/Programs/E-Mail/List"));
+
+        // A mail in Spam is not received again at the next story step.
+        Do("click Canvas/Programs/E-Mail/Folders/ToggleRead");
+        DecideFirstProvider();
+        Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
+        Assert.DoesNotContain("Willkommen bei PictureIT", Find("Canvas/Programs/E-Mail/List").GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Select(t => t.text));
+        Do("click Canvas/Programs/E-Mail/Folders/Spam");
+        Do("click Canvas/Programs/E-Mail/List/EMailListEntry");
+        Do("click Canvas/Programs/E-Mail/MailView/SpamButton");
+        Assert.Equal("In den Posteingang verschoben", Text("Canvas/Programs/E-Mail/TooltipSpam/Text"));
+        Do("click Canvas/Programs/E-Mail/MailView/SpamButton");
+        Assert.Equal("In den Spam-Ordner verschoben", Text("Canvas/Programs/E-Mail/TooltipSpam/Text"));
     }
 
     [Fact]
@@ -161,6 +173,12 @@ public class PhaseOneTests
         Assert.Equal("Tobias Lindner", Text("Canvas/Programs/Chat/Contacts/Contact#2/Text"));
         Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
         Assert.Contains("Ihr Vertrag mit Green Hills", Find("Canvas/Programs/E-Mail/List").GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Select(t => t.text));
+
+        // The next step has no chat: the count of the two unread ones is cleared.
+        Assert.Equal("2", Text("Canvas/Taskbar/ProgramIcons/Chat_Button/Indicator/Count"));
+        Do("click Canvas/Taskbar/RightSide/TaskButton");
+        Decide("S_Model_Service");
+        Assert.False(Shown("Canvas/Taskbar/ProgramIcons/Chat_Button/Indicator"));
     }
 
     [Fact]

@@ -52,7 +52,7 @@ public class PasswordRangeService : IDisposable
     public static void Main(string[] args)
     {
         using var service = new PasswordRangeService(args.Length > 0 ? int.Parse(args[0]) : 5055);
-        Console.WriteLine("Passwort-Bereichsdienst läuft unter " + service.BaseUrl + " (Enter beendet)");
-        Console.ReadLine();
+        Console.WriteLine("Passwort-Bereichsdienst läuft unter " + service.BaseUrl + " (bis er beendet wird, z. B. mit Strg+C)");
+        System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
     }
 }
