@@ -117,7 +117,7 @@ public class StoryPhaseTwo : MonoBehaviour
     public int CurrentlyActiveUsers => Mathf.RoundToInt(users * GetCurrentlyActiveUsersPercentage(CurrentCycleProgress));
 
     /// <summary>Seconds between two users joining or leaving</summary>
-    private float UserInterval => 10f / Mathf.Abs(UsersPerCycle);
+    private float UserInterval => Mathf.Min(10f / Mathf.Abs(UsersPerCycle), 10f);
 
 
     //internals
@@ -465,6 +465,8 @@ public class StoryPhaseTwo : MonoBehaviour
                 responseButton.GetComponentInChildren<TextMeshProUGUI>().text += string.Format($"\n({response.costMoney}€)");
                 responseButton.GetComponent<Button>().onClick.AddListener(() =>
                 {
+                    PauseTime(timePausedBeforePopup);
+                    if (incident.noNewUsersWhilePending) usersCanJoin = true;
                     money -= response.costMoney;
                     // A response with costTime runs its consequences only after that many game
                     // seconds, shown as a dashboard counter.
@@ -489,8 +491,6 @@ public class StoryPhaseTwo : MonoBehaviour
                             (Incident)x.data == incident && x.type == TimerObjectType.PENDING_INCIDENT));
 
                     Destroy(dialog);
-
-                    PauseTime(timePausedBeforePopup);
                 });
             }
         }
@@ -626,6 +626,7 @@ public class StoryPhaseTwo : MonoBehaviour
                 break;
                 
             case StatEffectType.USER:
+                int usersBefore = users;
                 switch (param1)
                 {
                     case "*":
@@ -637,6 +638,8 @@ public class StoryPhaseTwo : MonoBehaviour
                         users = Mathf.Max(users + (int)param2, 0); // assume param2 is an int
                         break;
                 }
+                // Each user takes 10 storage units, as in TryAddUser.
+                server.StorageUsed += 10 * (users - usersBefore);
                 break;
 
             case StatEffectType.RATING_MOD:

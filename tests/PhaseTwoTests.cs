@@ -81,6 +81,14 @@ public class PhaseTwoTests
         Wait(10.2f);
         Assert.InRange(phase.Users, users - 2, users - 1);
         Assert.StartsWith("Rating is 2: -1 User every 10s", Text("Canvas/DashboardP2/RatingTester/ratings_short"));
+
+        // At 2.2 no user joins or leaves in a cycle; once the rating rises, users join again.
+        Do("set Canvas/DashboardP2/RatingTester 0.22");
+        Wait(10.2f);
+        Do("set Canvas/DashboardP2/RatingTester 0.5");
+        users = phase.Users;
+        Wait(12);
+        Assert.True(phase.Users > users);
     }
 
     [Fact]
@@ -124,6 +132,8 @@ public class PhaseTwoTests
         Wait(11);
         Assert.True(phase.Money >= 100);
         Do("click Canvas/DashboardP2/PauseButton");
+        // One more frame: a user due in the pausing frame joins after the income was counted.
+        Wait(0.02f);
         Assert.Equal(2 * 2 * phase.Users, phase.IncomePerCycle);
         Do("click Canvas/DashboardP2/PauseButton");
         Assert.Equal("iconIncomeUp", Find("Canvas/DashboardP2/Extension/Timers/Presse/Icon").GetComponent<Image>().sprite.name);
@@ -131,9 +141,11 @@ public class PhaseTwoTests
         int users = phase.Users;
         Wait(2.1f);
         Assert.True(phase.Users >= users + 50);
+        Assert.Equal(10 * phase.Users, phase.server.StorageUsed);
         Wait(3);
         Assert.Null(Find("Canvas/DashboardP2/Extension/Timers/Presse"));
         Do("click Canvas/DashboardP2/PauseButton");
+        Wait(0.02f);
         Assert.Equal(2 * phase.Users, phase.IncomePerCycle);
         Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
         Assert.Contains("Presseartikel über PictureIT", Inbox());
@@ -160,7 +172,10 @@ public class PhaseTwoTests
         Assert.False(Interactable(IncidentPath + "ButtonGroup/Teuer_Button"));
         Assert.Contains("(9999€)", Text(IncidentPath + "ButtonGroup/Teuer_Button/Text"));
 
-        int money = phase.Money;
+        int money = phase.Money, users = phase.Users;
+        // Answered after a minimize and a reopen from the dashboard: users may join again.
+        Do("click " + IncidentPath + "MinimizeButton");
+        Do("click Canvas/DashboardP2/Extension/Timers/Vorfall");
         Do("click " + IncidentPath + "ButtonGroup/Später_Button");
         Assert.Null(Find("IncidentDialog"));
         Assert.False(phase.TimePaused);
@@ -169,6 +184,7 @@ public class PhaseTwoTests
         Assert.True(phase.Money >= money + 50);
         Wait(3.1f);
         Assert.Contains("R_Later", Global<StoryManager>().EventHistory);
+        Assert.True(phase.Users > users);
     }
 
     [Fact]
@@ -220,9 +236,10 @@ public class PhaseTwoTests
     public void DefeatShowsGameOverAndTheLessonsLearnedRevealOnlyWhatHappened()
     {
         string defeat(string id, string text) => "{\"typeString\":\"DEFEAT\",\"id\":\"" + id + "\",\"parameters\":[\"" + text + "\"]}";
-        StartPhaseTwo("{\"incidents\":[],\"events\":[" + Event("EV_Aus", defeat("DEF_A", "Pleite.")) + ","
-            + Event("EV_Nie", defeat("DEF_B", "Gehackt."), "{\"typeString\":\"TRIGGER\",\"trigger_id\":\"NIE\"}") + "]}");
+        StartPhaseTwo("{\"incidents\":[{\"id\":\"INC_Aus\",\"title\":\"Aus\",\"reactionTime\":30,\"prereqs\":[{\"typeString\":\"EVENT_CARD\"}],\"responses\":[{\"title\":\"Aufgeben\",\"consequences\":["
+            + defeat("DEF_A", "Pleite.") + "]}]}],\"events\":[" + Event("EV_Nie", defeat("DEF_B", "Gehackt."), "{\"typeString\":\"TRIGGER\",\"trigger_id\":\"NIE\"}") + "]}");
         Wait(11);
+        Do("click " + IncidentPath + "ButtonGroup/Aufgeben_Button");
         Assert.Equal("Game Over", Text("Canvas/EndScreen/Canvas/PopupFrame/Title"));
         Assert.Equal("Pleite.", Text("Canvas/EndScreen/Canvas/PopupFrame/Text"));
         Assert.False(Interactable("Canvas/EndScreen/Canvas/PopupFrame/ButtonGroup/phase2_button"));
@@ -346,6 +363,7 @@ public class PhaseTwoTests
         Assert.Contains("Unsupported operator -", log);
         Assert.True(phase.Money < 100);
         Assert.InRange(phase.Users, 0, 1);
+        Assert.Equal(10 * phase.Users, phase.server.StorageUsed);
     }
 
     [Fact]
