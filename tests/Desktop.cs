@@ -40,4 +40,6 @@ public static class Desktop
     public static T Global<T>() => Find("GlobalCode").GetComponent<T>();
     public static void Decide(string solutionId) => Do("click Canvas/DashboardP1/Extension/Solutions/" + solutionId + "_Button");
     public static bool Interactable(string path) => Find(path).GetComponent<Button>().interactable;
+    /// <summary>The headers of the mails listed in the open folder.</summary>
+    public static string[] Inbox() => Find("Canvas/Programs/E-Mail/List").transform.Cast<Transform>().Select(t => t.Find("Header").GetComponent<TextMeshProUGUI>().text).ToArray();
 }

@@ -76,7 +76,7 @@ public class PhaseOneTests
     {
         Load();
         Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
-        string[] headers = Find("Canvas/Programs/E-Mail/List").transform.Cast<Transform>().Select(t => t.Find("Header").GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
+        string[] headers = Inbox();
         Assert.Equal(new[] { "Tipp: FCorp", "Angebot von Green Hills", "Willkommen bei PictureIT" }, headers);
         Assert.Equal("18.08.2025,  10:00", Text("Canvas/Programs/E-Mail/List/EMailListEntry/Date"));
 
@@ -126,7 +126,7 @@ public class PhaseOneTests
         Do("click Canvas/Programs/E-Mail/Folders/ToggleRead");
         DecideFirstProvider();
         Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
-        Assert.DoesNotContain("Willkommen bei PictureIT", Find("Canvas/Programs/E-Mail/List").GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Select(t => t.text));
+        Assert.DoesNotContain("Willkommen bei PictureIT", Inbox());
         Do("click Canvas/Programs/E-Mail/Folders/Spam");
         Do("click Canvas/Programs/E-Mail/List/EMailListEntry");
         Do("click Canvas/Programs/E-Mail/MailView/SpamButton");
@@ -172,7 +172,7 @@ public class PhaseOneTests
         Decide("S_Provider_GreenHills");
         Assert.Equal("Tobias Lindner", Text("Canvas/Programs/Chat/Contacts/Contact#2/Text"));
         Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
-        Assert.Contains("Ihr Vertrag mit Green Hills", Find("Canvas/Programs/E-Mail/List").GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Select(t => t.text));
+        Assert.Contains("Ihr Vertrag mit Green Hills", Inbox());
 
         // The next step has no chat: the count of the two unread ones is cleared.
         Assert.Equal("2", Text("Canvas/Taskbar/ProgramIcons/Chat_Button/Indicator/Count"));
@@ -217,7 +217,7 @@ public class PhaseOneTests
         Assert.Equal("Hosting-Modell festlegen", Text("Canvas/DashboardP1/Title"));
         Assert.True(Shown("Canvas/DashboardP1/Extension/Solutions/S_Model_Service_Button"));
         Assert.Contains("MBI_Button", Children("Canvas/Programs/Browser/Favourites"));
-        Assert.Contains("Welches Hosting-Modell?", Find("Canvas/Programs/E-Mail/List").GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Select(t => t.text));
+        Assert.Contains("Welches Hosting-Modell?", Inbox());
 
         Decide("S_Model_Service");
         Assert.Equal("P_Hosting_Provider_Service_Model", story.CurrentProblem.id);

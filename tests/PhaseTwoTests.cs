@@ -23,8 +23,6 @@ public class PhaseTwoTests
     const string Money100 = """{"typeString":"MONEY","parameters":["+","100"]}""";
     const string IncidentPath = "IncidentDialog/Canvas/PopupFrame/";
 
-    static string[] Inbox() => Find("Canvas/Programs/E-Mail/List").transform.Cast<Transform>().Select(t => t.Find("Header").GetComponent<TMPro.TextMeshProUGUI>().text).ToArray();
-
     [Fact]
     public void DirectStartRestoresTheLogsAndSwapsInThePhaseTwoDesktop()
     {
