@@ -294,6 +294,12 @@ public class ChatProgram : MonoBehaviour
             }
         }
 
+        // All options of this set were already asked, so the conversation ends here.
+        if (answerOptions.Count == 0)
+        {
+            return;
+        }
+
         // Each new set of options starts at the first one.
         answerId = 0;
 

@@ -2,9 +2,10 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Shared fields of incidents and events. JsonUtility fills them only through the [Serializable]
-/// subclasses.
+/// Shared fields of incidents and events. JsonUtility fills them through the [Serializable]
+/// subclasses, which needs this base class to be [Serializable] as well.
 /// </summary>
+[Serializable]
 public abstract class EventCard 
 {
     public string id;

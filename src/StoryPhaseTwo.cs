@@ -125,6 +125,7 @@ public class StoryPhaseTwo : MonoBehaviour
     private int users = 0;
     private int incomePerCycle = 0;
     private float incomeMod = 1f;
+    private float incomeAdd = 0f;
     private int cycleCount = 0;
     private float userRateMultMod = 1f;
     private bool timePaused = false;
@@ -191,8 +192,8 @@ public class StoryPhaseTwo : MonoBehaviour
         
 
         // Recomputed every frame from the current user count, for example 50 users at incomeMod 1
-        // give 1 * 2 * 50 = 100 per cycle.
-        incomePerCycle = (int)(incomeMod * incomePerUser * Users);
+        // and incomeAdd 0 give 1 * 2 * 50 = 100 per cycle.
+        incomePerCycle = (int)(incomeMod * incomePerUser * Users + incomeAdd);
 
         // The checks run before this frame's countdown, so an expiry is acted on one frame after
         // it is reached.
@@ -517,7 +518,7 @@ public class StoryPhaseTwo : MonoBehaviour
         Debug.Log("Applying Effect " + effect.Title);
 
         // Delayed effects reapply themselves once through a timer. Setting timeUntilActive to 0
-        // first keeps them from rescheduling forever.
+        // first keeps them from rescheduling forever; it is restored for the card's next draw.
         if (effect.timeUntilActive > 0)
         {
             Debug.Log(
@@ -525,8 +526,10 @@ public class StoryPhaseTwo : MonoBehaviour
             activeTimers.Add(new TimerObject(TimerObjectType.DEFAULT, effect.title + "_count_until_active",
                 effect.timeUntilActive, null, () =>
                 {
+                    float timeUntilActive = effect.timeUntilActive;
                     effect.timeUntilActive = 0; // Timer is only used once
                     ApplyEffect(effect);
+                    effect.timeUntilActive = timeUntilActive;
                 }));
 
             return;
@@ -535,6 +538,7 @@ public class StoryPhaseTwo : MonoBehaviour
         // Declared dynamic so that the same variables hold the operator string, a float or an int
         // depending on the effect type, and so the revert closure can reuse them.
         dynamic param1 = 0, param2 = 0;
+        StatEffectType revertType = effect.type;
 
         switch (effect.type)
         {
@@ -618,9 +622,8 @@ public class StoryPhaseTwo : MonoBehaviour
                     
                     case "+":
                     default:
-                        // incomePerCycle is recomputed from users every frame, so this addition
-                        // lasts until the next Update.
-                        incomePerCycle += param2; // assume param2 is an int
+                        // Added to incomePerCycle each time Update recomputes it.
+                        incomeAdd += param2;
                         break;
                 }
                 break;
@@ -661,15 +664,15 @@ public class StoryPhaseTwo : MonoBehaviour
             case StatEffectType.RATING_SET:
                 try
                 {
-                    // Rewritten as a RATING_MOD with the difference, so the timed revert below can
+                    // Reverted as a RATING_MOD with the difference, so the timed revert below can
                     // undo it with "+". For example, going from 3 to 5 stores +2, and the revert
-                    // applies -2.
+                    // applies -2. The effect itself stays a RATING_SET for its next use.
                     int val = Mathf.Clamp((int)param1, 1, 5);
                     param1 = "+";
                     param2 = val - newUserRating;//+= and then calculation to see the added difference
                     newUserRating = val;
 
-                    effect.type = StatEffectType.RATING_MOD;
+                    revertType = StatEffectType.RATING_MOD;
  
                     Debug.Log("newUserRating: " + newUserRating);
                 }
@@ -741,7 +744,7 @@ public class StoryPhaseTwo : MonoBehaviour
                     effect.title += " REVERT";
                     if (param1 == "*")
                     {
-                        ApplyEffect(new StatEffect(effect.type, effect.Title, 0, 0,
+                        ApplyEffect(new StatEffect(revertType, effect.Title, 0, 0,
                                 new string[]
                                 {
                                     param1,
@@ -751,7 +754,7 @@ public class StoryPhaseTwo : MonoBehaviour
                     }
                     else if (param1 == "+")
                     {
-                        ApplyEffect(new StatEffect(effect.type, effect.Title, 0, 0,
+                        ApplyEffect(new StatEffect(revertType, effect.Title, 0, 0,
                             new string[] { param1, $"{-param2}".Replace(",",".") }));
                     }
                 }));
@@ -1175,10 +1178,10 @@ public class StoryPhaseTwo : MonoBehaviour
             {
                 return true;
             }
-            // 1 - temp equals Random.value, so the check passes when Random.value is at least
-            // probability. A probability of 0.7 therefore passes about 30% of the time.
+            // 1 - temp equals Random.value, so the check passes when Random.value is below
+            // probability. A probability of 0.7 therefore passes about 70% of the time.
             float temp = 1.0f - Random.value; // [0,1] like range
-            return ((1 - temp) >= prereq.probability);
+            return ((1 - temp) < prereq.probability);
         }
 
         string json = incidentTextAsset.text;

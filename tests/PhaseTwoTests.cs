@@ -124,7 +124,7 @@ public class PhaseTwoTests
     public void EventCardSendsItsMailAndAppliesDelayedAndTimedEffectsWithTheirRevert()
     {
         StoryPhaseTwo phase = StartPhaseTwo("{\"incidents\":[],\"events\":[" + Event("EV_Presse", Money100 + ","
-            + """{"typeString":"MONEY_RATE","title":"Presse","parameters":["*","2"],"duration":5},{"typeString":"USER","parameters":["+","50"],"timeUntilActive":2}""",
+            + """{"typeString":"MONEY_RATE","title":"Presse","parameters":["*","2"],"duration":5},{"typeString":"MONEY_RATE","title":"Bonus","parameters":["+","30"],"duration":5},{"typeString":"USER","parameters":["+","50"],"timeUntilActive":2}""",
             more: ",\"emailId\":\"Presseartikel.html\"") + "]}");
         Do("click Canvas/Taskbar/RightSide/TaskButton");
         Wait(11);
@@ -132,7 +132,7 @@ public class PhaseTwoTests
         Do("click Canvas/DashboardP2/PauseButton");
         // One more frame: a user due in the pausing frame joins after the income was counted.
         Wait(0.02f);
-        Assert.Equal(2 * 2 * phase.Users, phase.IncomePerCycle);
+        Assert.Equal(2 * 2 * phase.Users + 30, phase.IncomePerCycle);
         Do("click Canvas/DashboardP2/PauseButton");
         Assert.Equal("iconIncomeUp", Find("Canvas/DashboardP2/Extension/Timers/Presse/Icon").GetComponent<Image>().sprite.name);
         Assert.StartsWith("Presse - ", Text("Canvas/DashboardP2/Extension/Timers/Presse/Text"));
@@ -147,6 +147,16 @@ public class PhaseTwoTests
         Assert.Equal(2 * phase.Users, phase.IncomePerCycle);
         Do("click Canvas/Taskbar/ProgramIcons/E-Mail_Button");
         Assert.Contains("Presseartikel über PictureIT", Inbox());
+    }
+
+    [Fact]
+    public void PerpetualCardIsDrawnAgainAndSetsTheRatingAgainAfterItsRevert()
+    {
+        StartPhaseTwo("{\"incidents\":[],\"events\":[" + Event("EV_Lob", """{"typeString":"RATING_SET","title":"Lob","parameters":["5"],"duration":3}""", more: ",\"perpetual\":true") + "]}");
+        Wait(23);
+        string log = Log.ToString();
+        Assert.Equal(3, log.Split("drew card \"EV_Lob\"").Length);
+        Assert.Equal(new[] { "5", "3", "5" }, log.Split("newUserRating: ").Skip(1).Select(l => l[..1]));
     }
 
     const string Responses = """
@@ -337,14 +347,15 @@ public class PhaseTwoTests
               {"id":"E_BadPrereq","title":"Falsche Bedingung","prereqs":[{"typeString":"SOMETIMES"}]},
               {"id":"E_NoId","title":"Ohne Id","prereqs":[{"typeString":"EVENT_CARD"}],"effects":[{"typeString":"DEFEAT","parameters":["x"]}]},
               {"id":"E_Trait","title":"Nur mit Eigenschaft","prereqs":[{"typeString":"EVENT_CARD","trigger_id":"Guenstig"}]},
-              {"id":"E_Never","title":"Nie","prereqs":[{"typeString":"EVENT_CARD","probability":1}]},
+              {"id":"E_Sure","title":"Sicher","prereqs":[{"typeString":"EVENT_CARD","probability":1}]},
+              {"id":"E_Rare","title":"Selten","prereqs":[{"typeString":"EVENT_CARD","probability":0.000001}]},
               {"id":"E_TriggerOnly","title":"Nur ausgelöst","prereqs":[{"typeString":"TRIGGER","trigger_id":"X"}]}]}
             """);
         string log = Log.ToString();
         Assert.Contains("Invalid Prereq type SOMETIMES", log);
         Assert.Contains("Incident Ohne Antwort has no responses", log);
         Assert.Contains("DEFEAT Effect  needs an id", log);
-        Assert.Contains("EventCardStack: [Gut] " + System.Environment.NewLine, log);
+        Assert.Contains("EventCardStack: [Gut] [Sicher] " + System.Environment.NewLine, log);
     }
 
     [Fact]
