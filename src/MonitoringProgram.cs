@@ -76,8 +76,8 @@ public class MonitoringProgram : MonoBehaviour {
 
     private void MonitoringJSQueryHandler(string queryString) {
         string _getHosterString() {
-            StorySolution serviceP = Array.Find(ProgramSupervisor.StoryManager.GetProblemByID("P_Select_Provider").solutions, by => by.solutionTaken);
-            StorySolution hardwareP = Array.Find(ProgramSupervisor.StoryManager.GetProblemByID("P_Find_Hosting_Model").solutions, @do => @do.solutionTaken);
+            StorySolution serviceP = Array.Find(ProgramSupervisor.StoryManager.GetProblemByID("P_Select_Provider").solutions, solution => solution.solutionTaken);
+            StorySolution hardwareP = Array.Find(ProgramSupervisor.StoryManager.GetProblemByID("P_Find_Hosting_Model").solutions, solution => solution.solutionTaken);
 
             // A missing taken solution gives Array.Find a null result, and the resulting
             // NullReferenceException yields an empty string.
@@ -90,11 +90,11 @@ public class MonitoringProgram : MonoBehaviour {
             }
         }
         string _getServerTypeString() {
-            StorySolution serverHardwareP = Array.Find(ProgramSupervisor.StoryManager.GetProblemByID("P_Find_Hosting_Model").solutions, @if => @if.solutionTaken);
+            StorySolution serverHardwareP = Array.Find(ProgramSupervisor.StoryManager.GetProblemByID("P_Find_Hosting_Model").solutions, solution => solution.solutionTaken);
             try {
                 // The server type is the taken solution of the problem following the chosen
                 // hosting model; an empty string if either is missing.
-                return Array.Find(ProgramSupervisor.StoryManager.getNextProblem(serverHardwareP.id).solutions, @in => @in.solutionTaken).title;
+                return Array.Find(ProgramSupervisor.StoryManager.getNextProblem(serverHardwareP.id).solutions, solution => solution.solutionTaken).title;
             } catch (NullReferenceException) {
                 return "";
             } catch (Exception) {

@@ -699,9 +699,9 @@ public class StoryPhaseTwo : MonoBehaviour
                 }
                 else
                 {
-                    EndScreenData sdh = JsonUtility.FromJson<EndScreenData>(EndScreenDataAsset.ToString());
-                    title = sdh.title;
-                    text = sdh.text;
+                    EndScreenData endScreenData = JsonUtility.FromJson<EndScreenData>(EndScreenDataAsset.ToString());
+                    title = endScreenData.title;
+                    text = endScreenData.text;
                 }
 
                 GameObject EndScreen = Instantiate(EndScreenPrefab);
@@ -1058,11 +1058,11 @@ public class StoryPhaseTwo : MonoBehaviour
         // type are skipped entirely.
         bool _Parse_Prereq(IncidentPrereq[] prereqs)
         {
-            foreach (IncidentPrereq prereqXYZ in prereqs)
+            foreach (IncidentPrereq prereq in prereqs)
             {
-                if (!Enum.TryParse(prereqXYZ.typeString, out prereqXYZ.type))
+                if (!Enum.TryParse(prereq.typeString, out prereq.type))
                 {
-                    Debug.LogWarning($"Invalid Prereq type {prereqXYZ.typeString}");
+                    Debug.LogWarning($"Invalid Prereq type {prereq.typeString}");
                     return false;
                 }
             }
@@ -1079,23 +1079,23 @@ public class StoryPhaseTwo : MonoBehaviour
                 return false;
             }
 
-            foreach (IncidentPrereq prereqXYZ in eventcardPrereqs)
+            foreach (IncidentPrereq prereq in eventcardPrereqs)
             {
-                if (prereqXYZ.trigger_id == null)
+                if (prereq.trigger_id == null)
                 {
-                    return _ProbabilityCheck(prereqXYZ);
+                    return _ProbabilityCheck(prereq);
                 }
 
                 var EvId_TriggerID_Overlap =
-                    this.StoryManager.EventHistory.Intersect(prereqXYZ.trigger_id.Split(' ')).Count();
+                    this.StoryManager.EventHistory.Intersect(prereq.trigger_id.Split(' ')).Count();
                 // Passes when all ids are found either in the event history or in the acquired
                 // traits.
                 if (
-                    EvId_TriggerID_Overlap == prereqXYZ.trigger_id.Split(' ').Length ||
-                    StoryManager.AquiredTraits.Intersect(prereqXYZ.trigger_id.Split(' ')).Count() == prereqXYZ.trigger_id.Split(' ').Length
+                    EvId_TriggerID_Overlap == prereq.trigger_id.Split(' ').Length ||
+                    StoryManager.AquiredTraits.Intersect(prereq.trigger_id.Split(' ')).Count() == prereq.trigger_id.Split(' ').Length
                 )
                 {
-                    return _ProbabilityCheck(prereqXYZ);
+                    return _ProbabilityCheck(prereq);
                 }
                 return false;
             }
@@ -1106,18 +1106,18 @@ public class StoryPhaseTwo : MonoBehaviour
         {
             if (ev.effects != null)
             {
-                foreach (StatEffect statEffectXYZ in ev.effects)
+                foreach (StatEffect statEffect in ev.effects)
                 {
-                    // Parsing also fills statEffectXYZ.type, which ApplyEffect relies on later.
-                    if (!Enum.TryParse(statEffectXYZ.typeString, out statEffectXYZ.type))
+                    // Parsing also fills statEffect.type, which ApplyEffect relies on later.
+                    if (!Enum.TryParse(statEffect.typeString, out statEffect.type))
                     {
-                        Debug.LogWarning($"Invalid Stat Effect type {statEffectXYZ.typeString}");
+                        Debug.LogWarning($"Invalid Stat Effect type {statEffect.typeString}");
                         return false;
-                    } else if (statEffectXYZ.type == StatEffectType.DEFEAT) {
+                    } else if (statEffect.type == StatEffectType.DEFEAT) {
                         
                         // DEFEAT effects need an id for the lessons-learned reveal.
-                        if (statEffectXYZ.id == null) {
-                            Debug.LogError($"DEFEAT Effect {statEffectXYZ.title} needs an id");
+                        if (statEffect.id == null) {
+                            Debug.LogError($"DEFEAT Effect {statEffect.title} needs an id");
                             return false;
                         }
                     }
@@ -1134,27 +1134,27 @@ public class StoryPhaseTwo : MonoBehaviour
                 return false;
             }
 
-            foreach (IncidentResponse incidentResponseXYZ in incident.responses)
+            foreach (IncidentResponse incidentResponse in incident.responses)
             {
-                if (incidentResponseXYZ.consequences != null)
+                if (incidentResponse.consequences != null)
                 {
-                    if (incidentResponseXYZ.consequences.Length == 0)
+                    if (incidentResponse.consequences.Length == 0)
                     {
-                        Debug.LogWarning($"Incident Response {incidentResponseXYZ.title} has an empty list of consequences");
+                        Debug.LogWarning($"Incident Response {incidentResponse.title} has an empty list of consequences");
                         return false;
                     }
-                    foreach (StatEffect statEffectXYZ in incidentResponseXYZ.consequences)
+                    foreach (StatEffect statEffect in incidentResponse.consequences)
                     {
                         // parse
-                        if (!Enum.TryParse(statEffectXYZ.typeString,
-                                out statEffectXYZ.type))
+                        if (!Enum.TryParse(statEffect.typeString,
+                                out statEffect.type))
                         {
-                            Debug.LogWarning($"Invalid Stat Effect type {statEffectXYZ.typeString}");
+                            Debug.LogWarning($"Invalid Stat Effect type {statEffect.typeString}");
                             return false;
-                        } else if (statEffectXYZ.type == StatEffectType.DEFEAT) {
+                        } else if (statEffect.type == StatEffectType.DEFEAT) {
                             
-                            if (statEffectXYZ.id == null) {
-                                Debug.LogError($"DEFEAT Effect {statEffectXYZ.title} needs an id");
+                            if (statEffect.id == null) {
+                                Debug.LogError($"DEFEAT Effect {statEffect.title} needs an id");
                                 return false;
                             }
                         }
