@@ -155,18 +155,18 @@ public class MonitoringProgram : MonoBehaviour {
                 string id = query.queryParam;
                 switch (id) {
                     case "storage1":
-                        StoryPhaseTwo.BuyStorageUpgrade(100, 10);
+                        StoryPhaseTwo.BuyStorageUpgrade(GlobalSettings.STORAGE_UPGRADE_AMOUNT_SMALL, GlobalSettings.STORAGE_UPGRADE_COST_SMALL);
                         break;
                     case "storage2":
-                        StoryPhaseTwo.BuyStorageUpgrade(1000, 90);
+                        StoryPhaseTwo.BuyStorageUpgrade(GlobalSettings.STORAGE_UPGRADE_AMOUNT_BIG, GlobalSettings.STORAGE_UPGRADE_COST_BIG);
                         break;
                     case "performance1":
                         // The first value passed is twice the current RAM capacity, e.g. 8 becomes
                         // 16 and 32 for the larger option; unknown ids do nothing.
-                        StoryPhaseTwo.BuyRamUpgrade(Mathf.RoundToInt(2 * StoryPhaseTwo.server.RamCapacity), 40);
+                        StoryPhaseTwo.BuyRamUpgrade(Mathf.RoundToInt(GlobalSettings.SERVER_UPGRADE_FACTOR_SMALL * StoryPhaseTwo.server.RamCapacity), GlobalSettings.RAM_UPGRADE_COST_SMALL);
                         break;
                     case "performance2":
-                        StoryPhaseTwo.BuyRamUpgrade(Mathf.RoundToInt(4 * StoryPhaseTwo.server.RamCapacity), 80);
+                        StoryPhaseTwo.BuyRamUpgrade(Mathf.RoundToInt(GlobalSettings.SERVER_UPGRADE_FACTOR_BIG * StoryPhaseTwo.server.RamCapacity), GlobalSettings.RAM_UPGRADE_COST_BIG);
                         break;
                 }
                 break;

@@ -56,7 +56,7 @@ public class Server
         {
             storageUsed = value;
             // With 1000 GB capacity this fires at 800 GB or more.
-            if (!storageWarningThresholdReached && StoragePercentageUsed >= 0.8f)
+            if (!storageWarningThresholdReached && StoragePercentageUsed >= GlobalSettings.SERVER_STORAGE_CAPACITY_WARNING_THRESHOLD)
             {
                 ProgramSupervisor.instance.EMail.ReceiveEmail("Monitoring_Storage_Capacity_Warning.html", true);
                 storageWarningThresholdReached = true;
@@ -93,20 +93,20 @@ public class Server
     #endregion
 
     /// <summary>
-    /// Fixed amounts and costs. They equal the STORAGE_/RAM_UPGRADE_COST constants, and the options
-    /// must be kept in step with them by hand.
+    /// Amounts and costs come from the STORAGE_/RAM_UPGRADE constants, the same ones the upgrade
+    /// purchases use.
     /// </summary>
     internal ServerUpgradeOptions GetUpgradeOptions()
     {
         // Testing
         return new ServerUpgradeOptions
         {
-            storage1Amount = 100,
-            storage1Cost = 10,
-            storage2Amount = 1000,
-            storage2Cost = 90,
-            performance1Cost = 40,
-            performance2Cost = 80
+            storage1Amount = GlobalSettings.STORAGE_UPGRADE_AMOUNT_SMALL,
+            storage1Cost = GlobalSettings.STORAGE_UPGRADE_COST_SMALL,
+            storage2Amount = GlobalSettings.STORAGE_UPGRADE_AMOUNT_BIG,
+            storage2Cost = GlobalSettings.STORAGE_UPGRADE_COST_BIG,
+            performance1Cost = GlobalSettings.RAM_UPGRADE_COST_SMALL,
+            performance2Cost = GlobalSettings.RAM_UPGRADE_COST_BIG
         };
     }
 

@@ -17,7 +17,7 @@ public class StoryManager : MonoBehaviour
     /// Starting budget: 13 money and 17 time units; costs are subtracted without a floor, so values
     /// can go negative.
     /// </summary>
-    int money = 13; int time = 17; int fortification = 0;
+    int money = GlobalSettings.START_MONEY; int time = GlobalSettings.START_TIME; int fortification = 0;
 
     public Dictionary<string, StoryProblem> SolvedProblems { get; } = new Dictionary<string, StoryProblem>();
 
@@ -51,7 +51,7 @@ public class StoryManager : MonoBehaviour
         story = LoadStory(StoryFileAsset);
         CurrentProblem = getNextProblem("StoryBegin");
         // Fixed start date in story time; each completed decision adds one day.
-        CurrentDateTime = DateTime.ParseExact("18.08.2025 23:59", "dd.MM.yyyy HH:mm", CultureInfo.InvariantCulture);
+        CurrentDateTime = DateTime.ParseExact(GlobalSettings.START_DATE, "dd.MM.yyyy HH:mm", CultureInfo.InvariantCulture);
         StartScreen.SetActive(true);
     }
 

@@ -45,13 +45,13 @@ public class StoryPhaseTwo : MonoBehaviour
     public List<TimerObject> activeTimers = new List<TimerObject>();
     private bool usersCanJoin = true;
     private float userIncrementTimer;
-    private int incomePerUser = 2;
+    private int incomePerUser = GlobalSettings.INCOME_PER_USER;
     private float cycleContdown = 0;
     /// <summary>
     /// Runs from 0 at the start of a cycle to 1 at its end, because cycleContdown counts down from
     /// 10. For example, a countdown of 7.5 gives 0.25.
     /// </summary>
-    public float CurrentCycleProgress => (10 - cycleContdown) / 10;
+    public float CurrentCycleProgress => (GlobalSettings.CYCLE_LENGTH - cycleContdown) / GlobalSettings.CYCLE_LENGTH;
     private float incidentCountdown = 0;
 
     //internals
@@ -59,9 +59,9 @@ public class StoryPhaseTwo : MonoBehaviour
 
     private List<TimerObject> timersToRemove = new List<TimerObject>();
 
-    private int newUserRating = 3;
+    private int newUserRating = GlobalSettings.START_RATING;
     private float serverRamFullTimeCounter = 0;
-    private float cpuLoadPerUser = 0.4f;
+    private float cpuLoadPerUser = GlobalSettings.CPU_LOAD_PER_USER_START;
 
     // value is rating, weight is the probability of this rating appearing. Sum of weights must be 1
     private List<(int, float)> positiveRatingBalance = new List<(int, float)> {
@@ -106,7 +106,7 @@ public class StoryPhaseTwo : MonoBehaviour
     /// <summary>How many new users per cycle join/leave</summary>
     public int UsersPerCycle => Mathf.RoundToInt((-0.1f * Mathf.Pow(Rating, 2) + 4.35f * Rating - 9.25f) * userRateMultMod);
     public bool TimePaused => timePaused;
-    public bool TimeFastForwarding => timeSpeedMod == 2.5f;
+    public bool TimeFastForwarding => timeSpeedMod == GlobalSettings.FAST_FORWARD_TIME_MOD;
     public int Users => users;
     public int Money => money;
     public int IncomePerCycle => incomePerCycle;
@@ -117,7 +117,7 @@ public class StoryPhaseTwo : MonoBehaviour
     public int CurrentlyActiveUsers => Mathf.RoundToInt(users * GetCurrentlyActiveUsersPercentage(CurrentCycleProgress));
 
     /// <summary>Seconds between two users joining or leaving</summary>
-    private float UserInterval => Mathf.Min(10f / Mathf.Abs(UsersPerCycle), 10f);
+    private float UserInterval => Mathf.Min(GlobalSettings.CYCLE_LENGTH / Mathf.Abs(UsersPerCycle), GlobalSettings.CYCLE_LENGTH);
 
 
     //internals
@@ -129,7 +129,7 @@ public class StoryPhaseTwo : MonoBehaviour
     private int cycleCount = 0;
     private float userRateMultMod = 1f;
     private bool timePaused = false;
-    private float timeSpeedMod = 1f;
+    private float timeSpeedMod = GlobalSettings.REGULAR_TIME_MOD;
     public float RamOverThresholdTotalTime { get; private set; }
 
     //event definitions
@@ -160,8 +160,8 @@ public class StoryPhaseTwo : MonoBehaviour
 
         //ui
         userIncrementTimer = UserInterval;
-        cycleContdown = 10;
-        incidentCountdown = 11;
+        cycleContdown = GlobalSettings.CYCLE_LENGTH;
+        incidentCountdown = GlobalSettings.INCIDENT_FREQUENCY;
 
         // Both empty means phase one did not run in this session, so history and traits are
         // restored from the saved logs.
@@ -177,7 +177,7 @@ public class StoryPhaseTwo : MonoBehaviour
         LoadIncidents();
 
         //initial values
-        AddRating(3);
+        AddRating(GlobalSettings.START_RATING);
 
         
         Achievments.achievmentInstance.AddAchievmentProgress("PIC_StartP2");
@@ -186,7 +186,7 @@ public class StoryPhaseTwo : MonoBehaviour
     private void Update()
     {
         ProgramSupervisor.DashboardP2.ratingTester.transform.Find("ratings_short").GetComponent<TextMeshProUGUI>().text =
-            $"Rating is {Rating}: {(Rating > 2.9f ? "+" : "-")}1 User every {UserInterval:0.##}s";
+            $"Rating is {Rating}: {(Rating > GlobalSettings.RATING_USER_LEAVE_THRESHOLD ? "+" : "-")}1 User every {UserInterval:0.##}s";
         ProgramSupervisor.DashboardP2.ratingTester.transform.Find("ratings_detail").GetComponent<TextMeshProUGUI>().text =
             GetRatingsList();
         
@@ -200,7 +200,7 @@ public class StoryPhaseTwo : MonoBehaviour
         if (cycleContdown <= 0) 
         {
             cycleCount++;
-            cycleContdown = 10;
+            cycleContdown = GlobalSettings.CYCLE_LENGTH;
             OnCycleCompleted();
         }
 
@@ -219,23 +219,23 @@ public class StoryPhaseTwo : MonoBehaviour
 
             // Each active user takes 0.6 GB, capped at capacity. At the cap RamPercentageUsed is
             // 1, which keeps the slow-server check below firing.
-            server.RamUsed_GB = Mathf.Min(0.6f * CurrentlyActiveUsers, server.RamCapacity);
+            server.RamUsed_GB = Mathf.Min(GlobalSettings.SERVER_RAM_PER_USER_GB * CurrentlyActiveUsers, server.RamCapacity);
             server.CpuLoad = cpuLoadPerUser * GetCurrentlyActiveUsersPercentage(CurrentCycleProgress);
 
             // server slow
-            if (server.RamPercentageUsed > 0.9f)
+            if (server.RamPercentageUsed > GlobalSettings.SERVER_RAM_FULL_THRESHOLD)
             {
                 serverRamFullTimeCounter += deltaTimeTimed;
                 RamOverThresholdTotalTime += deltaTimeTimed;
                 // Only one "servers slow" effect runs at a time, found by its timer name. The
                 // counter is reset only when a new one starts, so it keeps accumulating while one
                 // is active.
-                if (serverRamFullTimeCounter >= 0.4f) {
+                if (serverRamFullTimeCounter >= GlobalSettings.MAX_RAM_FULL_TIME) {
                     if (activeTimers.Find(t => t.name == "servers slow") == null) {
                         serverRamFullTimeCounter = 0;
-                        Debug.Log($"Servers become noticably slow due to too high RAM load for over {0.4f} seconds");
+                        Debug.Log($"Servers become noticably slow due to too high RAM load for over {GlobalSettings.MAX_RAM_FULL_TIME} seconds");
 
-                        ApplyEffect(new StatEffect(StatEffectType.RATING_SET, "servers slow", 10, 0, new[] { "2" }));
+                        ApplyEffect(new StatEffect(StatEffectType.RATING_SET, "servers slow", 10, 0, new[] { GlobalSettings.RAM_FULL_TOO_LONG_RATING.ToString() }));
                     }
                 }
             }
@@ -278,7 +278,7 @@ public class StoryPhaseTwo : MonoBehaviour
         // Draw and trigger checks happen only on the 11-second incident tick, not every frame.
         if (incidentCountdown <= 0)
         {
-            incidentCountdown = 11;
+            incidentCountdown = GlobalSettings.INCIDENT_FREQUENCY;
             var evc = DrawEventCard();
 
             if (evc != null)
@@ -642,7 +642,7 @@ public class StoryPhaseTwo : MonoBehaviour
                         break;
                 }
                 // Each user takes 10 storage units, as in TryAddUser.
-                server.StorageUsed += 10 * (users - usersBefore);
+                server.StorageUsed += GlobalSettings.STORAGE_PER_USER_GB * (users - usersBefore);
                 break;
 
             case StatEffectType.RATING_MOD:
@@ -651,7 +651,7 @@ public class StoryPhaseTwo : MonoBehaviour
                     case "+":
                         // newUserRating stays within 1 to 5. Values of 3 or more are replaced by a
                         // random 3 to 5 in AddRating.
-                        newUserRating = Mathf.Clamp(newUserRating + (int)param2, 1, 5); // assume param2 is an int
+                        newUserRating = Mathf.Clamp(newUserRating + (int)param2, GlobalSettings.MIN_RATING, GlobalSettings.MAX_RATING); // assume param2 is an int
                         Debug.Log("newUserRating: " + newUserRating);
                         break;
                     default:
@@ -667,7 +667,7 @@ public class StoryPhaseTwo : MonoBehaviour
                     // Reverted as a RATING_MOD with the difference, so the timed revert below can
                     // undo it with "+". For example, going from 3 to 5 stores +2, and the revert
                     // applies -2. The effect itself stays a RATING_SET for its next use.
-                    int val = Mathf.Clamp((int)param1, 1, 5);
+                    int val = Mathf.Clamp((int)param1, GlobalSettings.MIN_RATING, GlobalSettings.MAX_RATING);
                     param1 = "+";
                     param2 = val - newUserRating;//+= and then calculation to see the added difference
                     newUserRating = val;
@@ -860,12 +860,12 @@ public class StoryPhaseTwo : MonoBehaviour
 
         // Above 2.9 users only join, and at or below it users only leave. Each user occupies 10
         // storage units.
-        if (Rating > 2.9f)
+        if (Rating > GlobalSettings.RATING_USER_LEAVE_THRESHOLD)
         {
-            if (server.StorageUsed + 10 <= server.StorageCapacity) // add user if threshold not reached and storage is sufficient
+            if (server.StorageUsed + GlobalSettings.STORAGE_PER_USER_GB <= server.StorageCapacity) // add user if threshold not reached and storage is sufficient
             {
                 users++;
-                server.StorageUsed += 10;
+                server.StorageUsed += GlobalSettings.STORAGE_PER_USER_GB;
                 AddRating(newUserRating);
                 return true;
             }
@@ -882,7 +882,7 @@ public class StoryPhaseTwo : MonoBehaviour
             users--;
             // A leaving user also adds a rating at newUserRating and frees its 10 storage units.
             AddRating(newUserRating);
-            server.StorageUsed -= 10;
+            server.StorageUsed -= GlobalSettings.STORAGE_PER_USER_GB;
             return true;
         }
 
@@ -900,7 +900,7 @@ public class StoryPhaseTwo : MonoBehaviour
             activeTimers.Add(new TimerObject(
                 TimerObjectType.DASHBOARD_COUNTER,
                 "Storage Upgrade",
-                3f,
+                GlobalSettings.STORAGE_UPGRADE_DURATION,
                 ProgramSupervisor.DashboardP2Extension.iconTask,
                 () => 
                     {
@@ -924,7 +924,7 @@ public class StoryPhaseTwo : MonoBehaviour
             activeTimers.Add(new TimerObject(
                 TimerObjectType.DASHBOARD_COUNTER,
                 "Ram Upgrade",
-                10f,
+                GlobalSettings.RAM_UPGRADE_DURATION,
                 ProgramSupervisor.DashboardP2Extension.iconTask,
                 () => 
                 {
@@ -969,7 +969,7 @@ public class StoryPhaseTwo : MonoBehaviour
         this.timePaused = pause;
 
         // A dark color marks the button as active and a light color as inactive.
-        if (ColorUtility.TryParseHtmlString(timePaused ? "#061F63" : "#CCE3F5", out Color color))
+        if (ColorUtility.TryParseHtmlString(timePaused ? GlobalSettings.BUTTON_ACTIVE_COLOR : GlobalSettings.BUTTON_INACTIVE_COLOR, out Color color))
         {
             ProgramSupervisor.DashboardP2.PauseButton.transform.Find("Image")
                 .GetComponentInChildren<Image>().color = color;
@@ -982,9 +982,9 @@ public class StoryPhaseTwo : MonoBehaviour
 
     public void FastForwardTime(bool ff)
     {
-        this.timeSpeedMod = ff ? 2.5f : 1f;
+        this.timeSpeedMod = ff ? GlobalSettings.FAST_FORWARD_TIME_MOD : GlobalSettings.REGULAR_TIME_MOD;
 
-        if (ColorUtility.TryParseHtmlString(timeSpeedMod == 2.5 ? "#061F63" : "#CCE3F5", out Color color))
+        if (ColorUtility.TryParseHtmlString(timeSpeedMod == GlobalSettings.FAST_FORWARD_TIME_MOD ? GlobalSettings.BUTTON_ACTIVE_COLOR : GlobalSettings.BUTTON_INACTIVE_COLOR, out Color color))
         {
             ProgramSupervisor.DashboardP2.FastForwardButton.transform.Find("Image")
                 .GetComponentInChildren<Image>().color = color;
@@ -1018,7 +1018,7 @@ public class StoryPhaseTwo : MonoBehaviour
             rating = GetRandomWeightedValue(positiveRatingBalance);
         }
 
-        rating = Mathf.Clamp(rating, 1, 5);
+        rating = Mathf.Clamp(rating, GlobalSettings.MIN_RATING, GlobalSettings.MAX_RATING);
         ratings[rating - 1]++; // if index is used, 1* ... 5* is index 0 ... 4
         numRatings++;
     }

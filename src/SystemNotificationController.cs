@@ -53,11 +53,11 @@ public class SystemNotificationController : MonoBehaviour
         });
 
         // Display time in seconds before Update starts the fade-out.
-        countdownDisplay = 4.5f;
-        MessagePreviewContainer.GetComponent<Image>().CrossFadeAlpha(1, 1, false);
+        countdownDisplay = GlobalSettings.MESSAGE_PREVIEW_DISPLAY_TIME;
+        MessagePreviewContainer.GetComponent<Image>().CrossFadeAlpha(1, GlobalSettings.MESSAGE_PREVIEW_FADE_IN_DURATION, false);
         foreach (var item in MessagePreviewContainer.GetComponentsInChildren<TextMeshProUGUI>())
         {
-            item.CrossFadeAlpha(1, 1, false);
+            item.CrossFadeAlpha(1, GlobalSettings.MESSAGE_PREVIEW_FADE_IN_DURATION, false);
         }
         MessagePreviewContainer.SetActive(true);      // Blendet vorschau der neuen Nachricht ein
 
@@ -74,10 +74,10 @@ public class SystemNotificationController : MonoBehaviour
         } else {
             // Timer für Nachricht Pop-Up fade Animation
             if (countdownDisplay < 0 && !fading) {
-                MessagePreviewContainer.GetComponent<Image>().CrossFadeAlpha(0, 1, false);
+                MessagePreviewContainer.GetComponent<Image>().CrossFadeAlpha(0, GlobalSettings.MESSAGE_PREVIEW_FADE_OUT_DURATION, false);
                 foreach (var item in MessagePreviewContainer.GetComponentsInChildren<TextMeshProUGUI>())
                 {
-                    item.CrossFadeAlpha(0, 1, false);
+                    item.CrossFadeAlpha(0, GlobalSettings.MESSAGE_PREVIEW_FADE_OUT_DURATION, false);
                 }
                 countdownDisplay = 0;
                 // Slightly longer than the 1-second alpha fade, so the next message starts only

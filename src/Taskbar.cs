@@ -88,11 +88,11 @@ public class Taskbar : MonoBehaviour
             {
                 // Opening the panel clears the unread indicator on the task button.
                 SetTaskDashboardAreaNotification(false);
-                ColorUtility.TryParseHtmlString("#E21E79", out buttonColor);
+                ColorUtility.TryParseHtmlString(GlobalSettings.COLOR_ICS_DARK_PINK, out buttonColor);
             }
             else
             {
-                ColorUtility.TryParseHtmlString("#FFFFFF", out buttonColor);
+                ColorUtility.TryParseHtmlString(GlobalSettings.COLOR_WHITE, out buttonColor);
             }
             notificationBarButton.GetComponent<Image>().color = buttonColor;
         });
