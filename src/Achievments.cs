@@ -80,12 +80,11 @@ public class Achievments : MonoBehaviour
 
         // this should be a PopUp with a picture and a title
         achvievmentUnlockPopup.SetActive(true);
-        GameObject tmp = achvievmentUnlockPopup;
        
         // try to change the picture
-        tmp.GetComponentsInChildren<Image>()[1].sprite = Resources.Load<Sprite>(path + achievement.icon);
+        achvievmentUnlockPopup.GetComponentsInChildren<Image>()[1].sprite = Resources.Load<Sprite>(path + achievement.icon);
         // change the text
-        tmp.GetComponentInChildren<TextMeshProUGUI>().text = achievement.displayTitle;
+        achvievmentUnlockPopup.GetComponentInChildren<TextMeshProUGUI>().text = achievement.displayTitle;
 
         // Disable Pop up window after 2 secounds
         StartCoroutine(RemoveAfterSec(2));

@@ -153,7 +153,6 @@ public class ChatProgram : MonoBehaviour
                                 newGameAction.transform.Find("Picture").gameObject.GetComponent<Image>().sprite = PictureNiklas;
                                 break;
                             case "Laura Hoffmeister":
-                                GameObject Picture = newGameAction.transform.Find("Picture").gameObject;
                                 break;
                         }
 

@@ -48,7 +48,7 @@ public class Server
     /// <summary>
     /// A fraction from 0 to 1, compared against the 0.8 warning threshold.
     /// </summary>
-    public float RamPercentageUsed => (float) RamUsed_GB / RamCapacity;
+    public float RamPercentageUsed => RamUsed_GB / RamCapacity;
 
     public int StorageUsed {
         get => storageUsed;

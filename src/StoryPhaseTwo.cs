@@ -844,7 +844,7 @@ public class StoryPhaseTwo : MonoBehaviour
                                6.167224e-3 * Mathf.Pow(x * hour, 4) +
                                4.500372e-2 * Mathf.Pow(x * hour, 3) +
                                8.1086309e-2 * Mathf.Pow(x * hour, 2) -
-                               1.318214285 * (x * hour) + 2.59999990463256835937500f));
+                               1.318214285 * (x * hour) + 2.6f));
     }
 
     private bool TryAddUser()
@@ -1178,10 +1178,9 @@ public class StoryPhaseTwo : MonoBehaviour
             {
                 return true;
             }
-            // 1 - temp equals Random.value, so the check passes when Random.value is below
-            // probability. A probability of 0.7 therefore passes about 70% of the time.
-            float temp = 1.0f - Random.value; // [0,1] like range
-            return ((1 - temp) < prereq.probability);
+            // Passes when Random.value is below probability, so a probability of 0.7 passes
+            // about 70% of the time.
+            return Random.value < prereq.probability;
         }
 
         string json = incidentTextAsset.text;
