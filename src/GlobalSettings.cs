@@ -90,7 +90,7 @@ public class GlobalSettings
     /// </summary>
     public const float RATING_USER_LEAVE_THRESHOLD = 2.9f;
 
-    public static string solutionNotAffordableColor = "#E21E79";
+    public static string solutionNotAffordableColor = COLOR_ICS_DARK_PINK;
 
     // Base address of the password range service; a run can point it at a stand-in on this machine.
     public static string passwordRangeServiceUrl = "https://api.pwnedpasswords.com/range/";
