@@ -52,7 +52,7 @@ public class ChatProgram : MonoBehaviour
     /// <summary>
     /// Non-zero numberFilter values already shown. Options carrying one of them are hidden.
     /// </summary>
-    private HashSet<int> arrayNumber = new HashSet<int>();
+    private HashSet<int> shownNumberFilters = new HashSet<int>();
 
     private int numUnreadChats = 0;
     [NonSerialized]
@@ -97,7 +97,7 @@ public class ChatProgram : MonoBehaviour
         ShowActiveChats(newNodeId);
 
         //notify in case new messages arrived
-        arrayNumber.Clear();
+        shownNumberFilters.Clear();
         if (numUnreadChats > 0)
         {
             FindObjectOfType<AudioManager>().PlaySound("ChatNotification");
@@ -209,7 +209,7 @@ public class ChatProgram : MonoBehaviour
             return;
         }
         ResetChat();
-        arrayNumber.Clear();
+        shownNumberFilters.Clear();
 
         currentChat = activeChats[contactName];
         currentContact = contactName;
@@ -275,7 +275,7 @@ public class ChatProgram : MonoBehaviour
             {
                 message.MessageId = currentIndex; // Save the Id in case we want to use the message later
                                                   // Ensure no Options are displayed twice
-                if (message.numberFilter == 0 || !arrayNumber.Contains(message.numberFilter))
+                if (message.numberFilter == 0 || !shownNumberFilters.Contains(message.numberFilter))
                 {
                     answerOptions.Add(message);
                 }
@@ -406,10 +406,10 @@ public class ChatProgram : MonoBehaviour
             storyManager.ProcessStoryEvent(StoryEventType.REVEAL_SOLUTION, message.revealStorySolution);
         }
 
-        // Reset ArrayNumber if message has a numberfilter
+        // Remember the numberfilter of the message, so options with it are hidden
         if (message.numberFilter != 0)
         {
-            arrayNumber.Add(message.numberFilter);
+            shownNumberFilters.Add(message.numberFilter);
         }
     }
 
